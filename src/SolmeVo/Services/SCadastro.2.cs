@@ -3,7 +3,7 @@ using System.Net.Http.Headers;
 
 namespace SolmeVo.Services
 {
-    public class SCadastro
+    public partial class SCadastro
     {
         /// <summary>
         /// Sign-up sends every field as an unescaped path segment, so a '/' in the name breaks the

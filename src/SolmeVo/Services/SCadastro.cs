@@ -9,7 +9,7 @@ namespace SolmeVo.Services
     /// Sends a driver registration to the web service and returns the raw response text, or an
     /// empty string when the status is not a success code.
     /// </summary>
-    public class SCadastro
+    public partial class SCadastro
     {
         /// <summary>
         /// Read once when the instance is created; a token saved later is not picked up by this

@@ -49,7 +49,7 @@ namespace SolmeVo.Services
                 {
                     // lat and lon are placed in the URL as given, so they must already use '.' as
                     // the decimal separator.
-                    string url = $"https://atlas.microsoft.com/weather/currentConditions/json?api-version=1.0&query={lat},{lon}&subscription-key={Constantes.ApiId}&language=pt-BR";
+                    string url = $"{Constantes.endUrlTempo}/weather/currentConditions/json?api-version=1.0&query={lat},{lon}&subscription-key={Constantes.ApiId}&language=pt-BR";
                     var response = await httpClient.GetStringAsync(url);
                     var dados = JsonConvert.DeserializeObject<WeatherModelNew>(response);
                     return dados;
@@ -69,7 +69,7 @@ namespace SolmeVo.Services
                 {
                     // Reverse geocoding through Nominatim. No User-Agent is set here, and the
                     // service's usage policy asks for one.
-                    string url = "https://nominatim.openstreetmap.org/reverse?format=jsonv2&lat=" + lat + "&lon=" + lon; ;
+                    string url = Constantes.endUrlCidade + "/reverse?format=jsonv2&lat=" + lat + "&lon=" + lon; ;
                     var response = await httpClient.GetStringAsync(url);
                     var dados = JsonConvert.DeserializeObject<PrevisaoTempo>(response);
                     return dados;

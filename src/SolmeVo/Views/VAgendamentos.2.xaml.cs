@@ -11,6 +11,7 @@ public partial class VAgendamentos : ContentPage
     {
         InitializeComponent();
         BindingContext = viewModel;
+        BindableLayout.SetItemTemplate(ListaCargas, new DataTemplate(LoadAgendamentoTemplate));
         NavigationPage.SetHasNavigationBar(this, false);
         _viewModel = viewModel;
     }

@@ -1,5 +1,4 @@
 using CommunityToolkit.Maui.Behaviors;
-using CommunityToolkit.Maui.Extensions;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Devices;
@@ -12,11 +11,6 @@ namespace SolmeVo.Views;
 
 public partial class VHome : ContentPage
 {
-    public VHome()
-    {
-        InitializeComponent();
-    }
-
     /// <summary>
     /// Overlay and indicator are added last so they draw above the news list.
     /// </summary>
@@ -160,7 +154,7 @@ public partial class VHome : ContentPage
             CornerRadius = 10,
             Margin = new Thickness(0, 0, 0, 10)
         };
-        currentWeatherFrame.SetAppThemeColor(Frame.BorderColorProperty, Colors.Black, Colors.White);
+        currentWeatherFrame.SetAppThemeColor(Microsoft.Maui.Controls.Frame.BorderColorProperty, Colors.Black, Colors.White);
         if (DeviceInfo.Platform == DevicePlatform.Android)
             currentWeatherFrame.HeightRequest = 150;
         else if (DeviceInfo.Platform == DevicePlatform.iOS)
@@ -323,7 +317,7 @@ public partial class VHome : ContentPage
             CornerRadius = 10,
             Content = tileStack
         };
-        tileFrame.SetAppThemeColor(Frame.BorderColorProperty, Colors.Black, Colors.White);
+        tileFrame.SetAppThemeColor(Microsoft.Maui.Controls.Frame.BorderColorProperty, Colors.Black, Colors.White);
         Grid.SetColumn(tileFrame, column);
         Grid.SetRow(tileFrame, row);
         return tileFrame;

@@ -1,5 +1,4 @@
 using CommunityToolkit.Maui.Alerts;
-using SolmeVo.Helper;
 using SolmeVo.ViewsModel;
 
 namespace SolmeVo.Views;

@@ -362,7 +362,7 @@ namespace SolmeVo.ViewsModel
         }
 
 
-        void Switch_Toggled(Object sender, ToggledEventArgs e)
+        public void Switch_Toggled(Object sender, ToggledEventArgs e)
         {
             Switch = e.Value;
 

@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using MauiOrdens.Models;
 using MauiOrdens.Services;
-using SolmeVo.Helpers;
 using SolmeVo.Models;
 using SolmeVo.Services;
 using SolmeVo.Views;
