@@ -263,7 +263,7 @@ public class Telefone
                 return s.IsToggled ? "(chave ligada)" : "(chave desligada)";
             case Picker p:
                 return $"[{p.Title}: {p.SelectedItem} | opções: {string.Join(", ", p.ItemsSource?.Cast<object>() ?? p.Items)}]";
-            case Image when toque == e:
+            case Image when toque != null && !Visiveis(toque, null).Any(x => x.Item1 is Label { Text.Length: > 0 }):
                 return $"<ícone {++icones}>";
             default:
                 return null;

@@ -294,7 +294,7 @@ public partial class VMAgendamentos : ObservableObject
             {
 
                 VMCarga vMCarga = new VMCarga(embarque);
-                await Application.Current.MainPage.Navigation.PushAsync(new VCarga(vMCarga));
+                await Application.Current.MainPage.Navigation.PushModalAsync(new VCarga(vMCarga));
             });
         }
     }
@@ -305,7 +305,7 @@ public partial class VMAgendamentos : ObservableObject
             return new Command<RetCarga>(async retCarga =>
             {
                 VMDescarga vMDescarga = new VMDescarga(retCarga);
-                await Application.Current.MainPage.Navigation.PushAsync(new VDescarga(vMDescarga));
+                await Application.Current.MainPage.Navigation.PushModalAsync(new VDescarga(vMDescarga));
             });
         }
     }
