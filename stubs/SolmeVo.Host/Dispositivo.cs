@@ -92,7 +92,23 @@ public class ThreadPrincipal : SynchronizationContext, IDispatcher, IDispatcherP
         Task.Delay(delay).ContinueWith(_ => _fila.Add(action));
         return true;
     }
-    public IDispatcherTimer CreateTimer() => new Temporizador(this);
+    readonly List<Temporizador> _temporizadores = new();
+    public IDispatcherTimer CreateTimer()
+    {
+        var t = new Temporizador(this);
+        lock (_temporizadores) _temporizadores.Add(t);
+        return t;
+    }
+
+    /// <summary>Stops every timer, as when the app is closed before another start.</summary>
+    public void PararTemporizadores()
+    {
+        lock (_temporizadores)
+        {
+            _temporizadores.ForEach(t => t.Stop());
+            _temporizadores.Clear();
+        }
+    }
     public IDispatcher GetForCurrentThread() => this;
 
     class Temporizador : IDispatcherTimer

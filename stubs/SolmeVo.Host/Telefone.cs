@@ -89,6 +89,7 @@ public class Telefone
         var pt = new CultureInfo("pt-BR");
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = pt;
         _principal ??= new ThreadPrincipal();
+        _principal.PararTemporizadores();
         var t = new Telefone(o);
         _principal.Erro = e => { lock (t.Erros) t.Erros.Add(e); Console.Error.WriteLine("Erro no app: " + e); };
         Essentials.Instalar(o, _principal, t.Conexao, t.Relatos);

@@ -19,11 +19,11 @@ namespace SolmeVo.ViewsModel
         {
             try
             {
-                // With no internet the login page is shown with a message, but _msg stays false
-                // here, unlike the other error paths.
+                // With no internet the login page is shown with a message.
                 if (Connectivity.Current.NetworkAccess != NetworkAccess.Internet)
                 {
                     VLogin login = new VLogin();
+                    login._msg = true;
                     login._msgErro = "Não há conexão de internet.";
                     Application.Current.MainPage = login;
                 }
