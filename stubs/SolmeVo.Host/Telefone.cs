@@ -333,7 +333,8 @@ public class Telefone
         foreach (var (e, toque) in Visiveis(topo, null))
         {
             var descricao = Descrever(e, toque, ref icones);
-            if (descricao == null || descricao.Trim('<', '>', '(', ')') .Split(',')[0] != texto || ++achados < n)
+            var nome = e is Button bt ? bt.Text : descricao?.Trim('<', '>').Trim();
+            if (descricao == null || nome != texto.Trim() || ++achados < n)
                 continue;
             if (e is Button b)
             {

@@ -38,5 +38,17 @@ public abstract class Cenario : IAsyncLifetime
     protected static void Ver(Telefone t, string texto) =>
         Assert.True(t.AguardarTexto(texto), $"esperava \"{texto}\" na tela:\n{t.Tela()}");
 
+    protected static void Tocar(Telefone t, string texto)
+    {
+        Ver(t, texto);
+        Ok(t.Tocar(texto));
+    }
+
+    protected static void Digitar(Telefone t, string campo, string texto)
+    {
+        Ver(t, $"[{campo}:");
+        Assert.StartsWith("digitou", t.Digitar(campo, texto));
+    }
+
     protected static void Ok(string resultado) => Assert.StartsWith("tocou", resultado.Replace("digitou", "tocou").Replace("respondeu", "tocou").Replace("aba", "tocou"));
 }
