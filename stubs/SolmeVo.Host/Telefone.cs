@@ -216,7 +216,7 @@ public class Telefone
         if (Janela.Page is Shell shell && Janela.Navigation.ModalStack.Count == 0)
             sb.AppendLine("abas: " + string.Join(" | ", shell.Items.SelectMany(i => i.Items).Select(s => s == shell.CurrentItem.CurrentItem ? $"[{s.Title}]" : s.Title)));
         if (topo.ToolbarItems.Count > 0)
-            sb.AppendLine("barra: " + string.Join(" | ", topo.ToolbarItems.Select((t, i) => $"<{t.Text ?? "ícone " + (i + 1)}>")));
+            sb.AppendLine("barra: " + string.Join(" | ", topo.ToolbarItems.Select((t, i) => $"<{t.Text ?? "barra " + (i + 1)}>")));
         int icones = 0;
         foreach (var (elemento, toque) in Visiveis(topo, null))
         {
@@ -323,7 +323,7 @@ public class Telefone
     public string Tocar(string texto, int n = 1) => _principal.Invocar(() =>
     {
         var topo = Topo();
-        var barra = topo.ToolbarItems.Select((t, i) => (t, nome: t.Text ?? "ícone " + (i + 1))).FirstOrDefault(x => x.nome == texto).t;
+        var barra = topo.ToolbarItems.Select((t, i) => (t, nome: t.Text ?? "barra " + (i + 1))).FirstOrDefault(x => x.nome == texto).t;
         if (barra != null)
         {
             ((IMenuItemController)barra).Activate();

@@ -15,13 +15,23 @@ public abstract class Cenario : IAsyncLifetime
     WebApplication _api;
     protected Dados Dados => ApiStandIn.Dados;
 
-    public async Task InitializeAsync()
+    public Task InitializeAsync() => IniciarApi();
+
+    public Task DisposeAsync() => PararApi();
+
+    /// <summary>Starts the API stand-in anew, its state seeded again from dados.json.</summary>
+    protected async Task IniciarApi()
     {
         _api = ApiStandIn.Create(Array.Empty<string>());
         await _api.StartAsync();
     }
 
-    public async Task DisposeAsync() => await _api.DisposeAsync();
+    protected async Task PararApi()
+    {
+        if (_api != null)
+            await _api.DisposeAsync();
+        _api = null;
+    }
 
     protected static Telefone Iniciar(Dictionary<string, object> preferencias = null, Action<Opcoes> ajustar = null)
     {
@@ -38,6 +48,15 @@ public abstract class Cenario : IAsyncLifetime
     protected static void Ver(Telefone t, string texto) =>
         Assert.True(t.AguardarTexto(texto), $"esperava \"{texto}\" na tela:\n{t.Tela()}");
 
+    /// <summary>Waits until the screen satisfies the condition (at most 15 s).</summary>
+    protected static void VerQue(Telefone t, Func<string, bool> condicao)
+    {
+        var fim = DateTime.Now.AddSeconds(15);
+        while (!condicao(t.Tela()) && DateTime.Now < fim)
+            Thread.Sleep(100);
+        Assert.True(condicao(t.Tela()), t.Tela());
+    }
+
     protected static void Tocar(Telefone t, string texto)
     {
         Ver(t, texto);
@@ -48,6 +67,12 @@ public abstract class Cenario : IAsyncLifetime
     {
         Ver(t, $"[{campo}:");
         Assert.StartsWith("digitou", t.Digitar(campo, texto));
+    }
+
+    protected static void Responder(Telefone t, string mensagem, string resposta)
+    {
+        Ver(t, mensagem);
+        Ok(t.Responder(resposta));
     }
 
     protected static void Ok(string resultado) => Assert.StartsWith("tocou", resultado.Replace("digitou", "tocou").Replace("respondeu", "tocou").Replace("aba", "tocou"));

@@ -10,12 +10,6 @@ public class LoginTests : Cenario
         Tocar(t, "Entrar");
     }
 
-    static void Responder(Telefone t, string mensagem, string resposta)
-    {
-        Ver(t, mensagem);
-        Ok(t.Responder(resposta));
-    }
-
     [Fact]
     public void Entrar_leva_cada_cpf_ao_seu_caminho()
     {
@@ -63,6 +57,13 @@ public class LoginTests : Cenario
     {
         var t = Iniciar();
         Entrar(t, "11144477735");
+        Tocar(t, "Voltar");
+        Ver(t, "Faça seu login");
+        Entrar(t, "11144477735");
+        Tocar(t, "Reenviar código");
+        Ver(t, "Seus código foi reenviado!");
+        Ver(t, "Reenviar em 29 s");
+        Assert.True(t.AguardarTexto("<Reenviar código>", 40), t.Tela());
         Digitar(t, "Código", "12345");
         Ver(t, "(Enviar, desativado)");
         Digitar(t, "Código", "000000");
@@ -108,6 +109,9 @@ public class LoginTests : Cenario
         var t = Iniciar();
         Entrar(t, "45612378955");
         Tocar(t, "Clique para se cadastrar");
+        Tocar(t, "Voltar");
+        Entrar(t, "45612378955");
+        Tocar(t, "Clique para se cadastrar");
         Tocar(t, "Cadastrar");
         Responder(t, "Todos os campos devem ser preenchidos!", "OK");
         Digitar(t, "Nome completo", "JOSE SANTOS");
@@ -136,5 +140,40 @@ public class LoginTests : Cenario
         Tocar(t, "Prosseguir");
         Responder(t, "Você liberou seu acesso", "Ok");
         Ver(t, "Digite o código que enviamos por SMS");
+    }
+
+    [Fact]
+    public async Task Sem_resposta_do_servidor_o_suporte_envia_o_pedido()
+    {
+        await PararApi();
+        var t = Iniciar(new() { ["Cpf"] = "52998224725", ["Celular"] = "11987654321", ["Nome"] = "JOAO PEREIRA" });
+        Entrar(t, "52998224725");
+        Ver(t, "Sem retorno!");
+        await IniciarApi();
+        Tocar(t, "Clique para contatar o suporte");
+        Responder(t, "Digite seu celular", "11 98888-7777");
+        Responder(t, "Sua solicitação foi enviada com sucesso!", "Ok");
+        Ver(t, "Faça seu login");
+        var email = Assert.Single(Dados.EmailsEnviados);
+        Assert.Contains("CPF 529.982.247-25, não conseguiu resetar", email.Mensagem);
+        Assert.Contains("número 11988887777", email.Mensagem);
+    }
+
+    [Fact]
+    public void Privacidade_sem_acesso_liberado_pede_contato_ao_suporte()
+    {
+        var t = Iniciar();
+        Entrar(t, "12345678909");
+        Tocar(t, "Clique para criar acesso");
+        Ver(t, "Li e concordo com o termo.");
+        Dados.Pessoas.RemoveAll(p => p.CnpjCpf == "12345678909");
+        t.Executar("marque");
+        Tocar(t, "Prosseguir");
+        Responder(t, "Não foi possível liberar o acesso!", "19 99887-7665");
+        Responder(t, "Sua solicitação foi enviada com sucesso!", "Ok");
+        Ver(t, "Faça seu login");
+        var email = Assert.Single(Dados.EmailsEnviados);
+        Assert.Contains("CPF 123.456.789-09, não conseguiu gerar pessoa token", email.Mensagem);
+        Assert.Contains("número 19998877665", email.Mensagem);
     }
 }

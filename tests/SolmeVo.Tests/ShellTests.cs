@@ -32,6 +32,10 @@ public class ShellTests : Cenario
         Ver(t, "DADOS DE Campinas");
         Ver(t, "PERMITA ACESSO A SUA LOCALIZAÇÃO!");
         Ver(t, "22 °C");
+
+        var comLocalizacao = Iniciar(new() { ["Cpf"] = "52998224725", ["TipoUser"] = "MOTORISTA", ["Codigo"] = Dados.Pessoas[0].Dispositivo });
+        Ver(comLocalizacao, "Campinas - São Paulo");
+        Ver(comLocalizacao, "27,5 °C");
     }
 
     [Fact]
@@ -43,6 +47,10 @@ public class ShellTests : Cenario
         Ver(t, "Não foi possível localizar a página");
         Ok(t.Responder("OK"));
         Tocar(t, "Classificações");
+        Tocar(t, "Filtrar");
+        Ver(t, "[Filial:");
+        Assert.StartsWith("escolheu", t.Executar("escolha Filial = Filial Sul"));
+        VerQue(t, tela => tela.Contains("BBB0101") && !tela.Contains("[Filial:"));
         Tocar(t, "BBB0101");
         Ver(t, "Placa: BBB0101");
 
@@ -62,49 +70,34 @@ public class ShellTests : Cenario
         Ver(t, "OLÁ, JOAO");
         Dados.Pessoas[0].Validado = false;
         Assert.True(t.AguardarTexto("Sua sessão expirou.", 30), t.Tela());
+
+        // Staff are not checked, even under the CPF of a driver who is no longer validated.
+        var colaborador = Iniciar(new() { ["Cpf"] = "52998224725", ["TipoUser"] = "COLABORADOR" });
+        Ver(colaborador, "[Início]");
+        Assert.False(colaborador.AguardarTexto("Faça seu login", 15), colaborador.Tela());
     }
-}
 
-public class CargaTests : Cenario
-{
     [Fact]
-    public void Apontar_carga_com_foto_registra_o_peso()
+    public void Cancelar_conta_pede_o_cpf_e_confirma()
     {
-        var foto = Path.Combine(Path.GetTempPath(), "ticket-teste.png");
-        File.WriteAllBytes(foto, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
-        var t = Iniciar(new() { ["Cpf"] = "52998224725", ["TipoUser"] = "MOTORISTA", ["Codigo"] = "0", ["PessoaId"] = 1 }, o => o.Foto = foto);
-        Ok(t.Aba("Serviços"));
-        Tocar(t, "Agendamentos");
+        var t = Motorista();
+        Ok(t.Aba("Perfil"));
+        Ver(t, "DESEJA CANCELAR SUA CONTA?");
         Tocar(t, "ícone 1");
-        Ver(t, "DESCARGA CONCLUIDA");
+        Responder(t, "Você deseja cancelar sua conta ?", "Sim");
+        Responder(t, "Digite seu cpf:", "123");
+        Responder(t, "Cpf digitado não coincide", "Sim");
+        Responder(t, "Digite seu cpf:", "52998224725");
+        Responder(t, "Não é possível reverter essa operação!", "Não");
+        Responder(t, "Processo cancelado! Sua conta ainda continuará ativa.", "Ok");
+        Assert.True(Dados.Pessoas[0].Assinado);
 
-        Tocar(t, "MAPA");
-        Ver(t, "mapa aberto em -23.9608,-46.3336 (PORTO DE SANTOS)");
-        Ok(t.Tocar("MAPA CARGA", 3));
-        Ver(t, "Sem coordenadas desse local!");
-        Ok(t.Responder("OK"));
-
-        Tocar(t, "APONTAR CARGA");
-        Ver(t, "=== VCarga");
-        Digitar(t, "Peso líquido", "12");
-        Tocar(t, "Enviar");
-        Ok(t.Responder("Sim"));
-        Ver(t, "Peso líquido deve conter no mínimo 3 dígitos!");
-        Ok(t.Responder("OK"));
-        Digitar(t, "Peso líquido", "41000");
-        Tocar(t, "Enviar");
-        Ok(t.Responder("Sim"));
-        Ver(t, "E necessário uma foto do ticket de carga!");
-        Ok(t.Responder("OK"));
-        Tocar(t, "Foto do ticket");
-        Tocar(t, "Enviar");
-        Ok(t.Responder("Sim"));
-        Ver(t, "Deseja realmente enviar essa transação?");
-        Ok(t.Responder("Sim"));
-        Ver(t, "Peso de carga apontado com sucesso!");
-        Ver(t, "=== VAgendamentos");
         Tocar(t, "ícone 1");
-        Ver(t, "PESO: 41000 KG");
-        Assert.Contains(Dados.Cargas[0].CargaTransacoes, x => x.TransacaoTipoId == 1 && x.Quantidade == 41000 && x.LocalId == 10);
+        Responder(t, "Você deseja cancelar sua conta ?", "Sim");
+        Responder(t, "Digite seu cpf:", "52998224725");
+        Responder(t, "Não é possível reverter essa operação!", "Sim");
+        Responder(t, "Conta cancelada com sucesso!", "Ok");
+        Ver(t, "Faça seu login");
+        Assert.False(Dados.Pessoas[0].Assinado);
     }
 }

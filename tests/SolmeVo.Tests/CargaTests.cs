@@ -1,0 +1,135 @@
+using SolmeVo.Host;
+
+namespace SolmeVo.Tests;
+
+public class CargaTests : Cenario
+{
+    /// <summary>João, logged in, on the loads page after a refresh; the camera returns a PNG.</summary>
+    static Telefone Cargas()
+    {
+        var foto = Path.Combine(Path.GetTempPath(), "ticket-teste.png");
+        File.WriteAllBytes(foto, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
+        var t = Iniciar(new() { ["Cpf"] = "52998224725", ["TipoUser"] = "MOTORISTA", ["Codigo"] = "0" }, o => o.Foto = foto);
+        Ok(t.Aba("Serviços"));
+        Tocar(t, "Agendamentos");
+        Tocar(t, "barra 1");
+        Ver(t, "DESCARGA CONCLUIDA");
+        return t;
+    }
+
+    [Fact]
+    public void Apontar_carga_com_foto_registra_o_peso()
+    {
+        var t = Cargas();
+        Assert.Contains("SEM AUTORIZAÇÃO", t.Tela());
+        Assert.Contains("AUTORIZAÇÃO: 884411", t.Tela());
+
+        Tocar(t, "MAPA");
+        Ver(t, "mapa aberto em -23.9608,-46.3336 (PORTO DE SANTOS)");
+        Ok(t.Tocar("MAPA CARGA", 3));
+        Ver(t, "Sem coordenadas desse local!");
+        Ok(t.Responder("OK"));
+
+        Tocar(t, "APONTAR CARGA");
+        Ver(t, "=== VCarga");
+        Digitar(t, "Peso líquido", "12");
+        Tocar(t, "Enviar");
+        Ok(t.Responder("Sim"));
+        Ver(t, "Peso líquido deve conter no mínimo 3 dígitos!");
+        Ok(t.Responder("OK"));
+        Digitar(t, "Peso líquido", "41000");
+        Tocar(t, "Enviar");
+        Ok(t.Responder("Sim"));
+        Ver(t, "E necessário uma foto do ticket de carga!");
+        Ok(t.Responder("OK"));
+        Tocar(t, "Foto do ticket");
+        Tocar(t, "Enviar");
+        Ok(t.Responder("Sim"));
+        Ver(t, "Deseja realmente enviar essa transação?");
+        Ok(t.Responder("Sim"));
+        Ver(t, "Peso de carga apontado com sucesso!");
+        Ver(t, "=== VAgendamentos");
+        Tocar(t, "barra 1");
+        Ver(t, "PESO: 41000 KG");
+        Assert.Contains(Dados.Cargas[0].CargaTransacoes, x => x.TransacaoTipoId == 1 && x.Quantidade == 41000 && x.LocalId == 10);
+    }
+
+    [Fact]
+    public void Apontar_descarga_usa_a_chave_e_conclui_a_descarga()
+    {
+        var t = Cargas();
+        Tocar(t, "APONTAR DESCARGA");
+        Ver(t, "=== VDescarga");
+        t.Executar("chave");
+        Ver(t, "[Peso líquido: 0]");
+        Tocar(t, "Enviar");
+        Responder(t, "Você permiti a coleta da sua localização", "Não");
+        Responder(t, "Peso líquido deve conter no mínimo 3 dígitos!", "OK");
+        t.Executar("chave");
+        Ver(t, "[Peso líquido: ]");
+        Digitar(t, "Peso líquido", "36900");
+        Tocar(t, "Foto do ticket");
+        Tocar(t, "Enviar");
+        Responder(t, "Você permiti a coleta da sua localização", "Sim");
+        Responder(t, "Deseja realmente enviar essa transação?", "Sim");
+        Ver(t, "Peso de descarga apontado com sucesso!");
+        Ver(t, "=== VAgendamentos");
+        Tocar(t, "barra 1");
+        VerQue(t, tela => tela.Split("DESCARGA CONCLUIDA").Length == 3);
+        var transacao = Dados.Cargas[1].CargaTransacoes.Last();
+        Assert.Equal((2, 36900d), (transacao.TransacaoTipoId.Value, transacao.Quantidade.Value));
+        Assert.Contains("Lat -22.9056 Lon -47.0608", transacao.Observacao);
+    }
+
+    [Fact]
+    public void Arquivos_da_carga_abrem_e_vao_por_email()
+    {
+        var t = Cargas();
+        Tocar(t, "ícone 4");
+        Tocar(t, "nota_fiscal_103.pdf");
+        Ver(t, "cache/nota_fiscal_103.pdf (42 bytes)");
+
+        Tocar(t, "Enviar");
+        Responder(t, "Digite o e-mail:", "joao@empresa");
+        Responder(t, "Digite um e-mail válido!", "OK");
+        Tocar(t, "Enviar");
+        Responder(t, "Digite o e-mail:", "  ");
+        Responder(t, "E-mail não pode ser vazio!", "OK");
+        Tocar(t, "Enviar");
+        Responder(t, "Digite o e-mail:", "Joao@Empresa.com.br");
+        Responder(t, "Enviar arquivo para: joao@empresa.com.br", "Sim");
+        Responder(t, "Seu arquivo foi enviado com sucesso", "OK");
+        var email = Assert.Single(Dados.EmailsEnviados);
+        Assert.Equal(("1", "joao.motorista@transportadora.example"), (email.Assunto, email.Remetente));
+    }
+
+    [Fact]
+    public void PAlert_mostra_o_conteudo_e_cada_botao_dispara_seu_evento()
+    {
+        var t = Iniciar();
+        var eventos = new List<string>();
+        var textos = t.Principal.Invocar(() =>
+        {
+            var popup = new SolmeVo.Popups.PAlert();
+            popup.NaoClicked += (s, e) => eventos.Add("Não");
+            popup.SimClicked += (s, e) => eventos.Add("Sim");
+            popup.OkClicked += (s, e) => eventos.Add("Ok");
+            popup.FecharClicked += (s, e) => eventos.Add("Fechar");
+            popup.SetContent("Atenção", "Confirma o envio?", false, true, true, false);
+            var elementos = Elementos(popup).ToList();
+            foreach (var b in elementos.OfType<Button>())
+                ((IButtonController)b).SendClicked();
+            var fechar = elementos.OfType<Image>().Single().GestureRecognizers.OfType<TapGestureRecognizer>().Single();
+            fechar.Command.Execute(fechar.CommandParameter);
+            return Elementos(popup).Where(e => e is not VisualElement v || v.IsVisible).OfType<Label>().Select(l => l.Text).ToList()
+                .Concat(Elementos(popup).OfType<Button>().Where(b => Visivel(b)).Select(b => b.Text)).ToList();
+        });
+        Assert.Equal(new[] { "Atenção", "Confirma o envio?", "Não", "Sim" }, textos);
+        Assert.Equal(new[] { "Não", "Sim", "Ok", "Fechar" }, eventos);
+    }
+
+    static IEnumerable<Element> Elementos(Element e) =>
+        new[] { e }.Concat(((IVisualTreeElement)e).GetVisualChildren().OfType<Element>().SelectMany(Elementos));
+
+    static bool Visivel(Element e) => e == null || ((e is not VisualElement v || v.IsVisible) && Visivel(e.Parent));
+}
