@@ -69,7 +69,8 @@ public class Telefone
     public readonly Opcoes Opcoes;
     public readonly Conexao Conexao;
     public readonly Relatos Relatos = new();
-    public readonly List<string> Toasts = new();
+    /// <summary>Toasts and what the phone reported (vibration, map, launcher), with when they came.</summary>
+    public readonly List<(DateTime quando, string texto)> Toasts = new();
     public readonly List<Dialogo> Dialogos = new();
     public readonly List<Exception> Erros = new();
     public Application App { get; private set; }
@@ -93,7 +94,7 @@ public class Telefone
         var t = new Telefone(o);
         _principal.Erro = e => { lock (t.Erros) t.Erros.Add(e); Console.Error.WriteLine("Erro no app: " + e); };
         Essentials.Instalar(o, _principal, t.Conexao, t.Relatos);
-        Toast.Shown += toast => { lock (t.Toasts) t.Toasts.Add(toast.Text); };
+        Toast.Shown += toast => { lock (t.Toasts) t.Toasts.Add((DateTime.Now, "(toast) " + toast.Text)); };
         _principal.Invocar(() =>
         {
             Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = pt;
@@ -181,15 +182,13 @@ public class Telefone
     public void Aguardar()
     {
         var fim = DateTime.Now.AddSeconds(15);
-        long antes = -1;
         while (DateTime.Now < fim)
         {
-            var agora = Interlocked.Read(ref _principal.Executadas);
-            if (agora == antes && _principal.Pendentes == 0)
-                break;
-            antes = agora;
-            Thread.Sleep(500);
             _principal.Invocar(Atualizar);
+            var antes = Interlocked.Read(ref _principal.Executadas);
+            Thread.Sleep(500);
+            if (Interlocked.Read(ref _principal.Executadas) == antes && _principal.Pendentes == 0)
+                break;
         }
     }
 
@@ -225,10 +224,12 @@ public class Telefone
                 sb.AppendLine(linha);
         }
         lock (Toasts)
-            foreach (var t in Toasts)
-                sb.AppendLine($"(toast) {t}");
-        while (Relatos.Eventos.TryDequeue(out var evento))
-            lock (Toasts) { Toasts.Add(evento); sb.AppendLine($"(telefone) {evento}"); }
+        {
+            while (Relatos.Eventos.TryDequeue(out var evento))
+                Toasts.Add((DateTime.Now, "(telefone) " + evento));
+            Toasts.RemoveAll(t => DateTime.Now - t.quando > TimeSpan.FromSeconds(4));
+            Toasts.ForEach(t => sb.AppendLine(t.texto));
+        }
         lock (Dialogos)
             if (Dialogos.Count > 0)
                 sb.AppendLine(Dialogos[0].ToString());
@@ -262,6 +263,8 @@ public class Telefone
                 return c.IsChecked ? "[x]" : "[ ]";
             case Switch s:
                 return s.IsToggled ? "(chave ligada)" : "(chave desligada)";
+            case WebView w:
+                return $"[web: {(w.Source as UrlWebViewSource)?.Url}]";
             case Picker p:
                 return $"[{p.Title}: {p.SelectedItem} | opções: {string.Join(", ", p.ItemsSource?.Cast<object>() ?? p.Items)}]";
             case Image when toque != null && !Visiveis(toque, null).Any(x => x.Item1 is Label { Text.Length: > 0 }):

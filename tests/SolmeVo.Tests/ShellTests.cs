@@ -18,7 +18,7 @@ public class ShellTests : Cenario
         Ver(t, "Voce nao possui mensagens no momento!");
         Ok(t.Responder("OK"));
         Tocar(t, "Saiba mais");
-        Ver(t, "=== VWApp");
+        Ver(t, "[web: https://www.transportadora.example/safra]");
     }
 
     [Fact]
