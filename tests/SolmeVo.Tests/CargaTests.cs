@@ -104,6 +104,34 @@ public class CargaTests : Cenario
     }
 
     [Fact]
+    public async Task GetAgendamentos_marca_cada_carga_pelas_regras()
+    {
+        Iniciar(new() { ["PessoaId"] = 1 });
+        var cargas = await new SolmeVo.ViewsModel.VMAgendamentos().GetAgendamentos();
+        Assert.Equal(new[] { 101, 102, 103, 104 }, cargas.Select(c => c.Id));
+        // Status 2 without unloading: no badge; "A DEFINIR" has no map.
+        Assert.Equal((false, false, false), (cargas[0].ComDesc, cargas[0].SemDesc, cargas[0].MapaDescarga));
+        // Status 5 without a type 2 transaction: unloading pending; 6 with one: done; 9 without: pending.
+        Assert.Equal((false, true, true), (cargas[1].ComDesc, cargas[1].SemDesc, cargas[1].MapaDescarga));
+        Assert.True(cargas[2].ComDesc);
+        Assert.True(cargas[3].SemDesc);
+
+        var semAutorizacao = cargas[0].CargaItem[0].CargaEmbarque[0];
+        var integrado = cargas[0].CargaItem[0].CargaEmbarque[1];
+        Assert.Equal((false, true), (semAutorizacao.EmbarqueVisible, semAutorizacao.EmbarqueNao));
+        Assert.Equal((true, false, true), (integrado.EmbarqueVisible, integrado.AutTrue, integrado.AutFalse));
+        // Two unweighed rows in one item disable the date; unweighed rows can be posted and mapped.
+        Assert.All(cargas[0].CargaItem[0].CargaEmbarque, e => Assert.Equal((false, true, true, true), (e.EnableDt, e.EnableCarga, e.SemPeso, e.MapaCarga)));
+        Assert.Equal((101, "SOJA EM GRÃOS"), (integrado.IdAgendamento, integrado.Produto));
+
+        var pesado = cargas[1].CargaItem[0].CargaEmbarque[0];
+        Assert.Equal((37500d, true, false, false, true, true), (pesado.QtdCarga, pesado.ComPeso, pesado.EnableCarga, pesado.MapaCarga, pesado.EnableDt, pesado.AutTrue));
+
+        Iniciar(new() { ["PessoaId"] = 2 });
+        Assert.Empty(await new SolmeVo.ViewsModel.VMAgendamentos().GetAgendamentos());
+    }
+
+    [Fact]
     public void PAlert_mostra_o_conteudo_e_cada_botao_dispara_seu_evento()
     {
         var t = Iniciar();
