@@ -43,11 +43,17 @@ public class CargaTests : Cenario
         Ver(t, "E necessário uma foto do ticket de carga!");
         Ok(t.Responder("OK"));
         Tocar(t, "Foto do ticket");
+        Digitar(t, "Peso líquido", "000");
+        Tocar(t, "Enviar");
+        Responder(t, "Você permiti a coleta da sua localização", "Sim");
+        Responder(t, "data de descarga deve ser maior que data e hora atual!", "OK");
+        Digitar(t, "Peso líquido", "41000");
         Tocar(t, "Enviar");
         Ok(t.Responder("Sim"));
         Ver(t, "Deseja realmente enviar essa transação?");
         Ok(t.Responder("Sim"));
         Ver(t, "Peso de carga apontado com sucesso!");
+        Ver(t, "vibrou 1 s");
         Ver(t, "=== VAgendamentos");
         Tocar(t, "barra 1");
         Ver(t, "PESO: 41000 KG");
