@@ -26,6 +26,8 @@ public class CargaTests : Cenario
 
         Tocar(t, "MAPA");
         Ver(t, "mapa aberto em -23.9608,-46.3336 (PORTO DE SANTOS)");
+        Tocar(t, "MAPA CARGA");
+        Ver(t, "mapa aberto em -22.7253,-47.6492 (FAZENDA BOA VISTA)");
         Ok(t.Tocar("MAPA CARGA", 3));
         Ver(t, "Sem coordenadas desse local!");
         Ok(t.Responder("OK"));

@@ -120,6 +120,18 @@ public class LoginTests : Cenario
         Digitar(t, "CPF", "1234567890");
         Tocar(t, "Cadastrar");
         Responder(t, "Cpf deve conter 11 dígitos!", "OK");
+        Digitar(t, "Celular", "9999.8888");
+        Tocar(t, "Cadastrar");
+        Responder(t, "Os campos não devem conter caracteres!", "OK");
+        Digitar(t, "CPF", "12345678900");
+        Digitar(t, "Celular", "9999");
+        Tocar(t, "Cadastrar");
+        Responder(t, "Celular deve conter 8 ou 9 dígitos!", "OK");
+        Digitar(t, "Celular", "999998888");
+        Digitar(t, "DDD", "1");
+        Tocar(t, "Cadastrar");
+        Responder(t, "Ddd deve conter 2 dígitos!", "OK");
+        Digitar(t, "DDD", "11");
         Digitar(t, "CPF", "12345678900");
         Tocar(t, "Cadastrar");
         Responder(t, "CPF informado é inválido!", "OK");
