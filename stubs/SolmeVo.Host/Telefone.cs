@@ -65,6 +65,8 @@ public class Telefone
     public const string Ajuda = "Comandos: toque TEXTO [#n] | digite CAMPO = TEXTO | marque | chave | escolha CAMPO = OPÇÃO | aba NOME | voltar | responda TEXTO | rede on|off | aguarde SEGUNDOS | sair";
 
     static ThreadPrincipal _principal;
+    /// <summary>The app started last: the toolkit's toasts go to its screen.</summary>
+    static Telefone _atual;
     public ThreadPrincipal Principal => _principal;
     public readonly Opcoes Opcoes;
     public readonly Conexao Conexao;
@@ -94,7 +96,9 @@ public class Telefone
         var t = new Telefone(o);
         _principal.Erro = e => { lock (t.Erros) t.Erros.Add(e); Console.Error.WriteLine("Erro no app: " + e); };
         Essentials.Instalar(o, _principal, t.Conexao, t.Relatos);
-        Toast.Shown += toast => { lock (t.Toasts) t.Toasts.Add((DateTime.Now, "(toast) " + toast.Text)); };
+        if (_atual == null)
+            Toast.Shown += toast => { lock (_atual.Toasts) _atual.Toasts.Add((DateTime.Now, "(toast) " + toast.Text)); };
+        _atual = t;
         _principal.Invocar(() =>
         {
             Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = pt;
