@@ -10,6 +10,7 @@ public class CargaTests : Cenario
         var foto = Path.Combine(Path.GetTempPath(), "ticket-teste.png");
         File.WriteAllBytes(foto, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
         var t = Iniciar(new() { ["Cpf"] = "52998224725", ["TipoUser"] = "MOTORISTA", ["Codigo"] = "0" }, o => o.Foto = foto);
+        Ver(t, "[Início]");
         Ok(t.Aba("Serviços"));
         Tocar(t, "Agendamentos");
         Tocar(t, "barra 1");

@@ -75,5 +75,6 @@ public abstract class Cenario : IAsyncLifetime
         Ok(t.Responder(resposta));
     }
 
-    protected static void Ok(string resultado) => Assert.StartsWith("tocou", resultado.Replace("digitou", "tocou").Replace("respondeu", "tocou").Replace("aba", "tocou"));
+    /// <summary>The phone did what it was told (it answers "não há ..." or "Erro ..." otherwise).</summary>
+    protected static void Ok(string resultado) => Assert.Matches("^(tocou|digitou|respondeu|aba|escolheu) ", resultado);
 }

@@ -4,8 +4,12 @@ namespace SolmeVo.Tests;
 
 public class ShellTests : Cenario
 {
-    static Telefone Motorista() =>
-        Iniciar(new() { ["Cpf"] = "52998224725", ["TipoUser"] = "MOTORISTA", ["Codigo"] = "0" });
+    static Telefone Motorista()
+    {
+        var t = Iniciar(new() { ["Cpf"] = "52998224725", ["TipoUser"] = "MOTORISTA", ["Codigo"] = "0" });
+        Ver(t, "[Início]");
+        return t;
+    }
 
     [Fact]
     public void Inicio_mostra_as_novidades_e_o_sino()
@@ -26,9 +30,10 @@ public class ShellTests : Cenario
     {
         var t = Iniciar(new() { ["Cpf"] = "52998224725", ["TipoUser"] = "MOTORISTA", ["Codigo"] = "0" },
             o => o.LocalizacaoNegada = true);
+        Ver(t, "[Início]");
         Dados.BlogCategorias.RemoveAll(c => c.Id != 1);
-        t.Aba("Serviços");
-        t.Aba("Início");
+        Ok(t.Aba("Serviços"));
+        Ok(t.Aba("Início"));
         Ver(t, "DADOS DE Campinas");
         Ver(t, "PERMITA ACESSO A SUA LOCALIZAÇÃO!");
         Ver(t, "22 °C");
