@@ -74,7 +74,6 @@ public class Telefone
     /// <summary>Toasts and what the phone reported (vibration, map, launcher), with when they came.</summary>
     public readonly List<(DateTime quando, string texto)> Toasts = new();
     public readonly List<Dialogo> Dialogos = new();
-    public readonly List<Exception> Erros = new();
     public Application App { get; private set; }
     public Window Janela { get; private set; }
     MauiContext _contexto;
@@ -94,7 +93,7 @@ public class Telefone
         _principal ??= new ThreadPrincipal();
         _principal.PararTemporizadores();
         var t = new Telefone(o);
-        _principal.Erro = e => { lock (t.Erros) t.Erros.Add(e); Console.Error.WriteLine("Erro no app: " + e); };
+        _principal.Erro = e => Console.Error.WriteLine("Erro no app: " + e);
         Essentials.Instalar(o, _principal, t.Conexao, t.Relatos);
         if (_atual == null)
             Toast.Shown += toast => { lock (_atual.Toasts) _atual.Toasts.Add((DateTime.Now, "(toast) " + toast.Text)); };
@@ -362,9 +361,12 @@ public class Telefone
         return $"não há \"{texto}\" na tela";
     });
 
+    /// <summary>The visible elements of that type on the page on top.</summary>
+    IEnumerable<T> NaTela<T>() => Visiveis(Topo(), null).Select(x => x.Item1).OfType<T>();
+
     public string Digitar(string campo, string texto) => _principal.Invocar(() =>
     {
-        var entry = Visiveis(Topo(), null).Select(x => x.Item1).OfType<Entry>().FirstOrDefault(e => e.Placeholder == campo);
+        var entry = NaTela<Entry>().FirstOrDefault(e => e.Placeholder == campo);
         if (entry == null)
             return $"não há campo \"{campo}\"";
         entry.Text = texto;
@@ -373,7 +375,7 @@ public class Telefone
 
     string Na<T>(Action<T> acao, string nome) where T : VisualElement => _principal.Invocar(() =>
     {
-        var alvo = Visiveis(Topo(), null).Select(x => x.Item1).OfType<T>().FirstOrDefault();
+        var alvo = NaTela<T>().FirstOrDefault();
         if (alvo == null)
             return $"não há {nome} na tela";
         acao(alvo);
@@ -382,7 +384,7 @@ public class Telefone
 
     string Escolher(string campo, string opcao) => _principal.Invocar(() =>
     {
-        var picker = Visiveis(Topo(), null).Select(x => x.Item1).OfType<Picker>().FirstOrDefault(p => p.Title == campo);
+        var picker = NaTela<Picker>().FirstOrDefault(p => p.Title == campo);
         if (picker == null)
             return $"não há \"{campo}\"";
         var itens = picker.ItemsSource?.Cast<object>().ToList() ?? picker.Items.Cast<object>().ToList();
