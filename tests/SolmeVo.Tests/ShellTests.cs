@@ -105,4 +105,15 @@ public class ShellTests : Cenario
         Ver(t, "Faça seu login");
         Assert.False(Dados.Pessoas[0].Assinado);
     }
+
+    [Fact]
+    public void Queda_da_internet_avisa_na_pagina_da_frente()
+    {
+        var t = Motorista();
+        t.Executar("rede off");
+        Responder(t, "Sem conexão de internet!", "OK");
+        t.Executar("rede on");
+        t.Aguardar();
+        Assert.Empty(t.Dialogos);
+    }
 }

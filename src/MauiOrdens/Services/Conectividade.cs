@@ -1,7 +1,7 @@
 namespace MauiOrdens.Services;
 
 /// <summary>
-/// Watches the connection while the page lives and tells that page when the internet drops.
+/// Watches the connection while the app runs and tells the page in front when the internet drops.
 /// </summary>
 public class Conectividade
 {
@@ -16,6 +16,6 @@ public class Conectividade
 	async void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
 	{
 		if (e.NetworkAccess != NetworkAccess.Internet)
-			await _page.DisplayAlert("Atenção", "Sem conexão de internet!", "OK");
+			await Application.Current.MainPage.DisplayAlert("Atenção", "Sem conexão de internet!", "OK");
 	}
 }
