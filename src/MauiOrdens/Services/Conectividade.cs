@@ -5,11 +5,8 @@ namespace MauiOrdens.Services;
 /// </summary>
 public class Conectividade
 {
-	readonly Page _page;
-
 	public Conectividade(Page page)
 	{
-		_page = page;
 		Connectivity.Current.ConnectivityChanged += Connectivity_ConnectivityChanged;
 	}
 
