@@ -19,7 +19,7 @@ namespace SolmeVo.Services
 
                 // A new client per call; every API request sends Basic auth with the fixed
                 // credential.
-                var httpClient = new HttpClient
+                using var httpClient = new HttpClient
                 {
                     DefaultRequestHeaders =
         {
@@ -28,7 +28,7 @@ namespace SolmeVo.Services
                 };
 
                 // The trailing empty interpolation adds nothing to the URL.
-                var response = await httpClient.GetAsync(Constantes.endUrlSys + $"/Carga/GetByUser/{userInfo.Id}" +
+                using var response = await httpClient.GetAsync(Constantes.endUrlSys + $"/Carga/GetByUser/{userInfo.Id}" +
                     $"");
                 if (response.IsSuccessStatusCode)
                 {

@@ -18,7 +18,7 @@ namespace SolmeVo.Services
             {
                 List<Arquivos> retCheckList = new List<Arquivos>();
 
-                var httpClient = new HttpClient
+                using var httpClient = new HttpClient
                 {
                     DefaultRequestHeaders =
         {
@@ -26,7 +26,7 @@ namespace SolmeVo.Services
         }
                 };
 
-                var response = await httpClient.GetAsync(Constantes.endUrlSys + $"/arquivo/get/{Id}");
+                using var response = await httpClient.GetAsync(Constantes.endUrlSys + $"/arquivo/get/{Id}");
                 if (response.IsSuccessStatusCode)
                 {
                     return await response.Content.ReadFromJsonAsync<List<Arquivos>>();
@@ -50,7 +50,7 @@ namespace SolmeVo.Services
             try
             {
 
-                var httpClient = new HttpClient
+                using var httpClient = new HttpClient
                 {
                     DefaultRequestHeaders =
         {
@@ -58,7 +58,7 @@ namespace SolmeVo.Services
         }
                 };
 
-                var response = await httpClient.GetAsync(Constantes.endUrlSys + $"/arquivo/getfileid/{Id}");
+                using var response = await httpClient.GetAsync(Constantes.endUrlSys + $"/arquivo/getfileid/{Id}");
                 if (response.IsSuccessStatusCode)
                 {
                     return await response.Content.ReadAsByteArrayAsync();
@@ -82,14 +82,14 @@ namespace SolmeVo.Services
         {
             try
             {
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
                 var postUri = new Uri(Constantes.endUrlSys + "/Email/Send");
-                var json = new StringContent(JsonConvert.SerializeObject(email), Encoding.UTF8, "application/json");
+                using var json = new StringContent(JsonConvert.SerializeObject(email), Encoding.UTF8, "application/json");
 
                 // Adicionando o token de autenticação ao cabeçalho da requisição
                 httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Constantes.apiCod);
 
-                var response = await httpClient.PostAsync(postUri, json);
+                using var response = await httpClient.PostAsync(postUri, json);
                 if (response.IsSuccessStatusCode)
                 {
                     return true;
@@ -112,7 +112,7 @@ namespace SolmeVo.Services
         {
             try
             {
-                var httpClient = new HttpClient
+                using var httpClient = new HttpClient
                 {
                     DefaultRequestHeaders =
         {
@@ -122,7 +122,7 @@ namespace SolmeVo.Services
 
                 // chave is added to the path without escaping, so characters such as '/' or '?'
                 // change the URL.
-                var response = await httpClient.GetAsync(Constantes.endUrlSys + "/Email/GetEmailSuporteByChave/" + chave);
+                using var response = await httpClient.GetAsync(Constantes.endUrlSys + "/Email/GetEmailSuporteByChave/" + chave);
 
 
                 if (response.IsSuccessStatusCode)

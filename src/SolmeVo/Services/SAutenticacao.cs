@@ -13,12 +13,12 @@ namespace SolmeVo.Services
         {
             try
             {
-                var client = new HttpClient();
+                using var client = new HttpClient();
                 // Codigo goes into the path without escaping.
-                var request = new HttpRequestMessage(HttpMethod.Post, Constantes.endUrlSys + $"/Pessoa/ValidarToken/{Id}/{Codigo}/0");
+                using var request = new HttpRequestMessage(HttpMethod.Post, Constantes.endUrlSys + $"/Pessoa/ValidarToken/{Id}/{Codigo}/0");
                 // Adicionando o token de autenticação ao cabeçalho da requisição
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Constantes.apiCod);
-                var response = await client.SendAsync(request);
+                using var response = await client.SendAsync(request);
                 if (response.IsSuccessStatusCode)
                 {
                     return await response.Content.ReadAsStringAsync();
@@ -42,11 +42,11 @@ namespace SolmeVo.Services
         {
             try
             {
-                var client = new HttpClient();
-                var request = new HttpRequestMessage(HttpMethod.Post, Constantes.endUrlSys + "/Pessoa/EnviarToken/" + cpf);
+                using var client = new HttpClient();
+                using var request = new HttpRequestMessage(HttpMethod.Post, Constantes.endUrlSys + "/Pessoa/EnviarToken/" + cpf);
                 // Adicionando o token de autenticação ao cabeçalho da requisição
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Constantes.apiCod);
-                var response = await client.SendAsync(request);
+                using var response = await client.SendAsync(request);
                 if (response.IsSuccessStatusCode)
                 {
                     return await response.Content.ReadAsStringAsync();

@@ -13,11 +13,11 @@ namespace SolmeVo.Services
         {
             try
             {
-                var client = new HttpClient();
-                var request = new HttpRequestMessage(HttpMethod.Post, Constantes.endUrlSys + $"/Pessoa/CreateMotorista/{nome}/{cpf}/{celular}/{municipioId}");
+                using var client = new HttpClient();
+                using var request = new HttpRequestMessage(HttpMethod.Post, Constantes.endUrlSys + $"/Pessoa/CreateMotorista/{nome}/{cpf}/{celular}/{municipioId}");
                 // Adicionando o token de autenticação ao cabeçalho da requisição
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Constantes.apiCod);
-                var response = await client.SendAsync(request);
+                using var response = await client.SendAsync(request);
                 if (response.IsSuccessStatusCode)
                 {
                     return await response.Content.ReadAsStringAsync();

@@ -18,7 +18,7 @@ namespace SolmeVo.Services
         {
             try
             {
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
                 // Uses the same endpoint as SCarga.Carga.
                 var postUri = new Uri(Constantes.endUrlSys + "/Arquivo/PostApp");
                 var json = new StringContent(JsonConvert.SerializeObject(transacoes), Encoding.UTF8, "application/json");

@@ -17,7 +17,7 @@ namespace SolmeVo.Services
             {
                 var getBlogList = new List<BlogCategoria?>();
 
-                var httpClient = new HttpClient
+                using var httpClient = new HttpClient
                 {
                     DefaultRequestHeaders =
         {
@@ -25,7 +25,7 @@ namespace SolmeVo.Services
         }
                 };
 
-                var response = await httpClient.GetAsync(Constantes.endUrlSys + $"/Blog/GetCategorias");
+                using var response = await httpClient.GetAsync(Constantes.endUrlSys + $"/Blog/GetCategorias");
 
                 if (response.IsSuccessStatusCode)
                     return await response.Content.ReadFromJsonAsync<List<BlogCategoria>>();

@@ -18,11 +18,11 @@ namespace SolmeVo.Services
                     return true;
                 }
 
-                var client = new HttpClient();
-                var request = new HttpRequestMessage(HttpMethod.Post, Constantes.endUrlSys + $"/Pessoa/RemovePessoaToken/{Id}");
+                using var client = new HttpClient();
+                using var request = new HttpRequestMessage(HttpMethod.Post, Constantes.endUrlSys + $"/Pessoa/RemovePessoaToken/{Id}");
                 // Adicionando o token de autenticação ao cabeçalho da requisição
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Constantes.apiCod);
-                var response = await client.SendAsync(request);
+                using var response = await client.SendAsync(request);
                 if (response.IsSuccessStatusCode)
                 {
                     var result = await response.Content.ReadAsStringAsync();

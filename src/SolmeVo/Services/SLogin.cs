@@ -13,14 +13,14 @@ public class SLogin
     {
         try
         {
-            var httpClient = new HttpClient();
-            var request = new HttpRequestMessage
+            using var httpClient = new HttpClient();
+            using var request = new HttpRequestMessage
             {
                 Method = HttpMethod.Post,
                 RequestUri = new Uri($"{Constantes.endUrlSys}/Pessoa/LoginToken/{Cpf}/{Token}")
             };
             httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Constantes.apiCod);
-            var response = await httpClient.SendAsync(request);
+            using var response = await httpClient.SendAsync(request);
             if (response.IsSuccessStatusCode)
             {
 
@@ -58,15 +58,15 @@ public class SLogin
     {
         try
         {
-            var httpClient = new HttpClient();
-            var request = new HttpRequestMessage()
+            using var httpClient = new HttpClient();
+            using var request = new HttpRequestMessage()
             {
                 Method = HttpMethod.Post,
                 RequestUri = new Uri(Constantes.endUrlAuth ?? ""),
                 Content = JsonContent.Create(pessoa),
             };
 
-            var response = await httpClient.SendAsync(request);
+            using var response = await httpClient.SendAsync(request);
             if (response.IsSuccessStatusCode)
             {
                 var content = await response.Content.ReadAsStringAsync();
@@ -84,14 +84,14 @@ public class SLogin
     {
         try
         {
-            var httpClient = new HttpClient();
-            var request = new HttpRequestMessage
+            using var httpClient = new HttpClient();
+            using var request = new HttpRequestMessage
             {
                 Method = HttpMethod.Post,
                 RequestUri = new Uri(Constantes.endUrlSys + "/Pessoa/ResetToken/" + Cpf)
             };
             httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Constantes.apiCod);
-            var response = await httpClient.SendAsync(request);
+            using var response = await httpClient.SendAsync(request);
             if (response.IsSuccessStatusCode)
             {
 

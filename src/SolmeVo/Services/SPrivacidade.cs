@@ -13,14 +13,14 @@ public class SPrivacidade
 
         try
         {
-            var httpClient = new HttpClient();
-            var request = new HttpRequestMessage
+            using var httpClient = new HttpClient();
+            using var request = new HttpRequestMessage
             {
                 Method = HttpMethod.Post,
                 RequestUri = new Uri(Constantes.endUrlSys + "/Pessoa/CreatePessoaToken/" + Cpf)
             };
             httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Constantes.apiCod);
-            var response = await httpClient.SendAsync(request);
+            using var response = await httpClient.SendAsync(request);
             if (response.IsSuccessStatusCode)
             {
 

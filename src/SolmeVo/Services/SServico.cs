@@ -10,10 +10,10 @@ public class SServico
     {
         try
         {
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             var url = $"{Constantes.endUrlSys}/Pessoa/GetMenuAcesso/{pessoaId}/3";
             httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Constantes.apiCod);
-            var response = await httpClient.GetAsync(url);
+            using var response = await httpClient.GetAsync(url);
 
             if (response.IsSuccessStatusCode)
             {
