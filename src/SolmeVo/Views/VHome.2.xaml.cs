@@ -261,7 +261,7 @@ public partial class VHome : ContentPage
         bodyLayout.Children.Add(newsScroll);
 
         // Refresh overlay
-        var refreshOverlay = new BoxView { Opacity = 25 };
+        var refreshOverlay = new BoxView { Opacity = 0.25 };
         refreshOverlay.SetBinding(VisualElement.IsVisibleProperty, new Binding("RefreshBtn"));
         refreshOverlay.SetAppThemeColor(BoxView.ColorProperty, GetResourceColor("White"), GetResourceColor("Gray900"));
         PlaceProportional(refreshOverlay, new Rect(0, 1, 1, 0.89));

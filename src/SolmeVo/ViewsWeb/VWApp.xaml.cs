@@ -12,7 +12,7 @@ public partial class VWApp : ContentPage
 		InitializeComponent();
 		if (blog.Url != null)
 		{
-			if (blog.Url.Contains("https"))
+			if (blog.Url.StartsWith("https://") || blog.Url.StartsWith("http://"))
 			{
                 webview.Source = blog.Url ?? "";
             }

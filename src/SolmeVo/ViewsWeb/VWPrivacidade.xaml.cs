@@ -82,9 +82,9 @@ public partial class VWPrivacidade : ContentPage
                     return;
                 }
 
-                // Length is checked before stripping, so spaces and hyphens count: "11 9999-999"
-                // passes with 11 characters but only 9 digits.
-                if (novocel.Length < 10)
+                // Spaces and hyphens are left out of the count, so "11 9999-999", with 11
+                // characters but only 9 digits, is refused.
+                if (novocel.Replace(" ", "").Replace("-", "").Length < 10)
                 {
                     await Application.Current.MainPage.DisplayAlert("Atenção", "Seu número deve conter no mínimo 10 dígitos contando com o DDD!", "Ok");
                     return;
@@ -92,8 +92,8 @@ public partial class VWPrivacidade : ContentPage
 
                 novocel = novocel.Replace(" ", "").Replace("(", "").Replace(")", "").Replace("-", "");
 
-                // Letters or other symbols make this throw, which the empty catch absorbs, so the
-                // prompt just closes with no message.
+                // Letters or other symbols make this throw; the catch hides the overlay and shows
+                // the error.
                 ulong cel = Convert.ToUInt64(novocel);
 
                 // Stored CPF may carry mask characters; they are removed so it parses as a number.
@@ -130,8 +130,11 @@ public partial class VWPrivacidade : ContentPage
                 activi.IsVisible = false;
                 box.IsVisible = false;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                activi.IsVisible = false;
+                box.IsVisible = false;
+                await Application.Current.MainPage.DisplayAlert("Atenção", "Erro: " + ex.Message, "Ok");
             }
         }
     }
