@@ -111,6 +111,9 @@ public class ThreadPrincipal : SynchronizationContext, IDispatcher, IDispatcherP
     }
     public IDispatcher GetForCurrentThread() => this;
 
+    /// <summary>How many timers are running now.</summary>
+    public int TemporizadoresAtivos { get { lock (_temporizadores) return _temporizadores.Count(t => t.IsRunning); } }
+
     class Temporizador : IDispatcherTimer
     {
         readonly ThreadPrincipal _principal;

@@ -137,6 +137,9 @@ public class Telefone
 
     internal Task<string> Abrir(Dialogo d)
     {
+        // As on a phone, a dialog can only be opened from the main thread.
+        if (!_principal.EhPrincipal)
+            throw new InvalidOperationException("Diálogo aberto fora da thread principal.");
         lock (Dialogos) Dialogos.Add(d);
         return d.Resposta.Task;
     }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using SolmeVo.Host;
 
 namespace SolmeVo.Tests;
@@ -29,6 +30,11 @@ public class CargaTests : Cenario
         Ver(t, "mapa aberto em -23.9608,-46.3336 (PORTO DE SANTOS)");
         Tocar(t, "MAPA CARGA");
         Ver(t, "mapa aberto em -22.7253,-47.6492 (FAZENDA BOA VISTA)");
+        // A device culture with the dot as decimal separator reads the same coordinates.
+        t.Principal.Invocar(() => CultureInfo.CurrentCulture = new CultureInfo("en-US"));
+        Ok(t.Tocar("MAPA CARGA", 2));
+        t.Principal.Invocar(() => CultureInfo.CurrentCulture = new CultureInfo("pt-BR"));
+        Ver(t, "mapa aberto em -22.8219,-47.2669 (ARMAZÉM SUMARÉ)");
         Ok(t.Tocar("MAPA CARGA", 3));
         Ver(t, "Sem coordenadas desse local!");
         Ok(t.Responder("OK"));
@@ -91,7 +97,7 @@ public class CargaTests : Cenario
     }
 
     [Fact]
-    public void Arquivos_da_carga_abrem_e_vao_por_email()
+    public async Task Arquivos_da_carga_abrem_e_vao_por_email()
     {
         var t = Cargas();
         Tocar(t, "ícone 4");
@@ -110,6 +116,14 @@ public class CargaTests : Cenario
         Responder(t, "Seu arquivo foi enviado com sucesso", "OK");
         var email = Assert.Single(Dados.EmailsEnviados);
         Assert.Equal(("1", "joao.motorista@transportadora.example"), (email.Assunto, email.Remetente));
+
+        // A failed send clears the busy overlay once its alert is closed.
+        await PararApi();
+        Tocar(t, "Enviar");
+        Responder(t, "Digite o e-mail:", "joao@empresa.com.br");
+        Responder(t, "Enviar arquivo para: joao@empresa.com.br", "Sim");
+        Responder(t, "Ocorreu um erro ao enviar arquivo!", "OK");
+        VerQue(t, tela => !tela.Contains("Enviando arquivo, aguarde..."));
     }
 
     [Fact]
@@ -135,6 +149,18 @@ public class CargaTests : Cenario
 
         var pesado = cargas[1].CargaItem[0].CargaEmbarque[0];
         Assert.Equal((37500d, true, false, false, true, true), (pesado.QtdCarga, pesado.ComPeso, pesado.EnableCarga, pesado.MapaCarga, pesado.EnableDt, pesado.AutTrue));
+
+        // With every row of an item weighed, each keeps the date enabled; a row with no place and
+        // a transaction with no company still give the list.
+        var item = Dados.Cargas[0].CargaItem[0];
+        item.CargaEmbarque.Add(new() { Id = 3, Empresa = item.CargaEmbarque[0].Empresa, Local = new() { Id = 12 } });
+        Dados.Cargas[0].CargaTransacoes.Add(new() { TransacaoTipoId = 1, LocalId = 10, Quantidade = 1 });
+        foreach (var e in item.CargaEmbarque)
+            Dados.Cargas[0].CargaTransacoes.Add(new() { TransacaoTipoId = 1, LocalId = e.Local.Id, EmpresaId = e.Empresa.Id, Quantidade = 30000 });
+        Dados.Cargas[1].CargaItem[0].CargaEmbarque[0].Local = null;
+        cargas = await new SolmeVo.ViewsModel.VMAgendamentos().GetAgendamentos();
+        Assert.All(cargas[0].CargaItem[0].CargaEmbarque, e => Assert.Equal((30000d, true, false), (e.QtdCarga, e.EnableDt, e.EnableCarga)));
+        Assert.Equal((0d, false), (cargas[1].CargaItem[0].CargaEmbarque[0].QtdCarga, cargas[1].CargaItem[0].CargaEmbarque[0].MapaCarga));
 
         Iniciar(new() { ["PessoaId"] = 2 });
         Assert.Empty(await new SolmeVo.ViewsModel.VMAgendamentos().GetAgendamentos());

@@ -53,10 +53,16 @@ public class LoginTests : Cenario
     }
 
     [Fact]
-    public void Codigo_sms_valida_o_motorista_e_o_suporte_envia_o_email()
+    public async Task Codigo_sms_valida_o_motorista_e_o_suporte_envia_o_email()
     {
         var t = Iniciar();
         Entrar(t, "11144477735");
+        Ver(t, "Digite o código que enviamos por SMS");
+        await PararApi();
+        Tocar(t, "Reenviar código");
+        Responder(t, "Desculpe, erro ao reenviar seu código!", "OK");
+        Ver(t, "<Reenviar código>");
+        await IniciarApi();
         Tocar(t, "Voltar");
         Ver(t, "Faça seu login");
         Entrar(t, "11144477735");
@@ -76,6 +82,10 @@ public class LoginTests : Cenario
         Tocar(t, "Clique para contatar o suporte");
         Responder(t, "Digite seu celular", "11 9999");
         Responder(t, "no mínimo 10 dígitos", "Ok");
+        Tocar(t, "Clique para contatar o suporte");
+        Responder(t, "Digite seu celular", "11 9999a-8888");
+        Responder(t, "Erro: ", "Ok");
+        Assert.DoesNotContain("Enviando solicitação", t.Tela());
         Tocar(t, "Clique para contatar o suporte");
         Responder(t, "Digite seu celular", "11 99999-8888");
         Responder(t, "Sua solicitação foi enviada com sucesso!", "Ok");
@@ -158,7 +168,7 @@ public class LoginTests : Cenario
     public async Task Sem_resposta_do_servidor_o_suporte_envia_o_pedido()
     {
         await PararApi();
-        var t = Iniciar(new() { ["Cpf"] = "52998224725", ["Celular"] = "11987654321", ["Nome"] = "JOAO PEREIRA" });
+        var t = Iniciar(new() { ["Cpf"] = "52998224725", ["Nome"] = "JOAO PEREIRA" });
         Entrar(t, "52998224725");
         Ver(t, "Sem retorno!");
         await IniciarApi();

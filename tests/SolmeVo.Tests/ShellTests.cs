@@ -14,6 +14,8 @@ public class ShellTests : Cenario
     [Fact]
     public void Inicio_mostra_as_novidades_e_o_sino()
     {
+        var armazem = Dados.BlogCategorias[1].Blogs[1];
+        (armazem.Url, armazem.TextoBtn) = ("http://www.transportadora.example/armazem", "Ver armazém");
         var t = Motorista();
         Ver(t, "Safra recorde");
         Assert.DoesNotContain("Aviso interno", t.Tela());
@@ -23,6 +25,33 @@ public class ShellTests : Cenario
         Ok(t.Responder("OK"));
         Tocar(t, "Saiba mais");
         Ver(t, "[web: https://www.transportadora.example/safra]");
+        Assert.Equal("voltou", t.Voltar());
+        Tocar(t, "Ver armazém");
+        Ver(t, "[web: http://www.transportadora.example/armazem]");
+    }
+
+    [Fact]
+    public void Sem_novidades_nem_tempo_avisa_e_o_app_segue()
+    {
+        Dados.BlogCategorias = null;
+        Dados.Estacoes.Clear();
+        var t = Motorista();
+        Responder(t, "Erro! Entre em contato com o suporte.", "OK");
+        Ver(t, "ATIVE SUA LOCALIZAÇÃO!");
+        Thread.Sleep(1000);
+        Ok(t.Aba("Perfil"));
+        Ver(t, "529.982.247-25");
+    }
+
+    [Fact]
+    public void Verificacao_da_sessao_tem_um_temporizador_por_vez()
+    {
+        var t = Iniciar();
+        var vm = new SolmeVo.ViewsModel.VMShell { Atualizacao = true };
+        t.Principal.Invocar(vm.VerificarValidade);
+        Assert.Equal(1, t.Principal.TemporizadoresAtivos);
+        Thread.Sleep(11500);
+        Assert.Equal(1, t.Principal.TemporizadoresAtivos);
     }
 
     [Fact]

@@ -6,6 +6,7 @@ using SolmeVo.Services;
 using SolmeVo.Views;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
+using System.Globalization;
 using System.Windows.Input;
 
 namespace SolmeVo.ViewsModel;
@@ -145,7 +146,7 @@ public partial class VMAgendamentos : ObservableObject
                             embarque.EmbarqueNao = false;
                         }
                         //EMBARQUE
-                        CargaTransacao cargaTransacaoEmbarque = retCarga.CargaTransacoes.FirstOrDefault(e => (e.TransacaoTipoId == 1 && e.LocalId == embarque.Local.Id && e.EmpresaId.Value == embarque.Empresa.Id));
+                        CargaTransacao cargaTransacaoEmbarque = retCarga.CargaTransacoes.FirstOrDefault(e => (e.TransacaoTipoId == 1 && e.LocalId == embarque.Local?.Id && e.EmpresaId == embarque.Empresa?.Id));
                         if (cargaTransacaoEmbarque != null)
                         {
                             embarque.QtdCarga = (double)cargaTransacaoEmbarque.Quantidade;
@@ -158,10 +159,10 @@ public partial class VMAgendamentos : ObservableObject
                             embarque.QtdCarga = 0;
                         }
 
-                        // This counts the item's embarques whose QtdCarga is zero at this point in
-                        // the loop. For example, three embarques with one weighed gives 2, which
-                        // disables the date.
-                        PesoCarga = item.CargaEmbarque.ToList().Count(e => e.QtdCarga == 0);
+                        // This counts the item's embarques with no type 1 transaction of their own,
+                        // whether or not the loop has reached them. For example, three embarques
+                        // with one weighed gives 2, which disables the date.
+                        PesoCarga = item.CargaEmbarque.Count(e => !retCarga.CargaTransacoes.Any(t => t.TransacaoTipoId == 1 && t.LocalId == e.Local?.Id && t.EmpresaId == e.Empresa?.Id));
                         // The date can only be edited when at most one embarque of the item is
                         // still unweighed.
                         if (PesoCarga <= 1)
@@ -332,10 +333,10 @@ public partial class VMAgendamentos : ObservableObject
                 {
                     if (!String.IsNullOrEmpty(embarque.Local.Latitude) && !String.IsNullOrEmpty(embarque.Local.Longitude))
                     {
-                        // The stored coordinates are strings with a dot. The dot is swapped for a
-                        // comma before decimal.Parse, which uses the current culture.
-                        decimal latitude = decimal.Parse(embarque.Local.Latitude.Replace(".", ","));
-                        decimal longitude = decimal.Parse(embarque.Local.Longitude.Replace(".", ","));
+                        // The stored coordinates are strings with a dot, read with the invariant
+                        // culture whatever the device culture.
+                        decimal latitude = decimal.Parse(embarque.Local.Latitude, CultureInfo.InvariantCulture);
+                        decimal longitude = decimal.Parse(embarque.Local.Longitude, CultureInfo.InvariantCulture);
 
                         Microsoft.Maui.Devices.Sensors.Location location = new Microsoft.Maui.Devices.Sensors.Location((double)latitude, (double)longitude);
 

@@ -50,7 +50,8 @@ public partial class VMArquivos : ObservableObject
         }
         catch (Exception)
         {
-            // On an exception, EnviarDoc is not reset here.
+            // On an exception the busy overlay is cleared too, and the list stays as it was.
+            EnviarDoc = false;
             return null;
         }
     }
@@ -171,8 +172,8 @@ public partial class VMArquivos : ObservableObject
                                                     Destinatarios = new List<Destinatario>() { destinatario }
                                                 };
 
-                                                // When sending fails, EnviarDoc stays true, so the
-                                                // busy overlay remains visible.
+                                                // Success or failure, EnviarDoc is cleared once the
+                                                // alert is closed.
                                                 if (await SArquivo.EnviarArquivo(emailMesage))
                                                 {
                                                     await Application.Current.MainPage.DisplayAlert("Sucesso", "Seu arquivo foi enviado com sucesso para: " + result, "OK");
@@ -182,11 +183,14 @@ public partial class VMArquivos : ObservableObject
                                                 else
                                                 {
                                                     await Application.Current.MainPage.DisplayAlert("Atenção", "Ocorreu um erro ao enviar arquivo!", "OK");
+                                                    EnviarDoc = false;
                                                 }
                                             }
                                             catch (Exception ex)
                                             {
                                                 Console.WriteLine(ex.Message);
+                                                EnviarDoc = false;
+                                                await Application.Current.MainPage.DisplayAlert("Erro", $"Erro: {ex.Message}", "OK");
                                             }
                                         }
                                     }

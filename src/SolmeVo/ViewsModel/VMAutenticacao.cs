@@ -196,9 +196,9 @@ namespace SolmeVo.ViewsModel
                             await Application.Current.MainPage.DisplayAlert("Atenção", "Digite apenas números!", "Ok");
                             return;
                         }
-                        // This counts the raw input, so spaces and hyphens count toward the
-                        // 10-character minimum.
-                        if (tel.Length < 10)
+                        // Spaces and hyphens are left out of the count, so only digits make the
+                        // 10-digit minimum.
+                        if (tel.Replace(" ", "").Replace("-", "").Length < 10)
                         {
                             await Application.Current.MainPage.DisplayAlert("Atenção", "Seu número deve conter no mínimo 10 dígitos contando com o DDD!", "Ok");
                             return;
@@ -207,8 +207,8 @@ namespace SolmeVo.ViewsModel
                         RefreshBtn = true;
 
                         // Any non-digit character left after stripping makes the conversion throw.
-                        // The catch below then swallows it, and the "sending" message and spinner
-                        // stay on screen.
+                        // The catch below then clears the "sending" message and spinner and shows
+                        // the error.
                         var novocel = Convert.ToUInt64(tel.Replace(" ", "").Replace("(", "").Replace(")", "").Replace("-", ""));
                         var motorista = Preferences.Default.Get("Nome", "");
 
@@ -252,8 +252,11 @@ namespace SolmeVo.ViewsModel
                             Application.Current.MainPage = new VLogin();
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        MsgEnvio = "";
+                        RefreshBtn = false;
+                        await Application.Current.MainPage.DisplayAlert("Atenção", "Erro: " + ex.Message, "Ok");
                     }
                 });
             }
@@ -298,9 +301,11 @@ namespace SolmeVo.ViewsModel
                     }
                     catch (Exception)
                     {
-                        // The resend option is not restored here, so Sms and Actv keep the values
-                        // they had when the exception was thrown.
+                        // The resend option is restored, as when the service says it could not
+                        // resend.
                         await App.Current.MainPage.DisplayAlert("SMS", "Desculpe, erro ao reenviar seu código!", "OK");
+                        Actv = false;
+                        Sms = true;
                     }
                 });
             }

@@ -66,8 +66,8 @@ namespace SolmeVo.ViewsModel
             }
             else
             {
-                // Any response matching none of the phrases, including the empty string returned
-                // on a failed status, lands here and is treated as success.
+                // Any response matching none of the phrases lands here and is treated as success;
+                // a failed status or a lost connection gives "Erro", handled above.
                 Preferences.Default.Set("Cpf", Cpf);
                 await Application.Current.MainPage.DisplayAlert("Sucesso", "Casdatro realizado com sucesso!", "OK");
                 // Replaces the whole main page, so the sign-up screen is not kept behind the

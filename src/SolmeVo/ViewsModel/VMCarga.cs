@@ -206,18 +206,16 @@ namespace SolmeVo.ViewsModel
 
                                     if (photo != null)
                                     {
-                                        var sourceStream = await photo.OpenReadAsync();
+                                        using var sourceStream = await photo.OpenReadAsync();
                                         var ms = new MemoryStream();
                                         sourceStream.CopyTo(ms);
                                         ImagemBytes = ms.ToArray();
                                         // Only the resized, compressed bytes are kept; these are
                                         // what later become the Base64 Imagem.
                                         ImagemBytes = ResizeImage(ImagemBytes, 600, 600);
-                                        // The stream is rewound because CopyTo left it at the end;
-                                        // the preview reads the same stream and it must stay open
-                                        // for the lambda.
-                                        sourceStream.Position = 0;
-                                        var image = ImageSource.FromStream(() => sourceStream);
+                                        // The preview reads the captured photo from a copy in
+                                        // memory, so the file stream can be closed.
+                                        var image = ImageSource.FromStream(() => new MemoryStream(ms.ToArray()));
                                         TicketCarga = image;
                                     }
                                 }
@@ -246,7 +244,7 @@ namespace SolmeVo.ViewsModel
                 var image = Microsoft.Maui.Graphics.Platform.PlatformImage.FromStream(data, Microsoft.Maui.Graphics.ImageFormat.Png);
 
                 // Stretch ignores aspect ratio, so any photo becomes 600 by 600.
-                image.Resize(width, height, Microsoft.Maui.Graphics.ResizeMode.Stretch, false);
+                image = image.Resize(width, height, Microsoft.Maui.Graphics.ResizeMode.Stretch, false);
 
 
                 // Passing the current width and height keeps the size; this call only yields a new
@@ -278,9 +276,9 @@ namespace SolmeVo.ViewsModel
         {
             try
             {
-                // Starts as an empty Location, not null, so when location is refused or denied,
-                // coordinates of 0 are sent instead of empty strings.
-                var location = new Location();
+                // Stays null when location is refused or denied, so empty strings are sent
+                // instead of coordinates.
+                Location location = null;
                 var confirma = await App.Current.MainPage.DisplayAlert("Localização", "Você permiti a coleta da sua localização e o envio dela junto com esta transação?", "Sim", "Não");
                 if (confirma == true)
                 {

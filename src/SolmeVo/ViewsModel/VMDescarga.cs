@@ -174,7 +174,7 @@ namespace SolmeVo.ViewsModel
 
                                 if (photo != null)
                                 {
-                                    var sourceStream = await photo.OpenReadAsync();
+                                    using var sourceStream = await photo.OpenReadAsync();
 
 
                                     MemoryStream ms = new MemoryStream();
@@ -186,11 +186,9 @@ namespace SolmeVo.ViewsModel
                                     // capture.
                                     ImagemBytes = ResizeImage(ImagemBytes, 600, 600);
 
-                                    // CopyTo left the stream at its end. It is rewound so the
-                                    // preview reads the photo from the start.
-                                    sourceStream.Position = 0;
-                                    // The preview shares this stream, so it is not disposed here.
-                                    ImageSource photoImage = ImageSource.FromStream(() => { return sourceStream; });
+                                    // The preview reads the captured photo from a copy in memory,
+                                    // so the file stream is disposed here.
+                                    ImageSource photoImage = ImageSource.FromStream(() => { return new MemoryStream(ms.ToArray()); });
 
                                     TicketDescarga = photoImage;
 
@@ -222,7 +220,7 @@ namespace SolmeVo.ViewsModel
             // in.
             var originalImage = PlatformImage.FromStream(stream, ImageFormat.Png);
 
-            originalImage.Resize(width, height, ResizeMode.Stretch, false);
+            originalImage = originalImage.Resize(width, height, ResizeMode.Stretch, false);
             var orientedImage = originalImage.Downsize(originalImage.Width, originalImage.Height, false);
 
             return CompressImage(orientedImage);
@@ -243,9 +241,9 @@ namespace SolmeVo.ViewsModel
         {
             try
             {
-                // If the user declines or permission isn't granted, this default Location is kept
-                // rather than null. Its zero coordinates are then sent instead of empty strings.
-                Location location = new Location();
+                // If the user declines or permission isn't granted, location stays null and empty
+                // strings are sent instead of coordinates.
+                Location location = null;
 
                 // The location prompt comes before the weight and photo checks, so the user is
                 // asked even when the form is later rejected.

@@ -136,20 +136,20 @@ namespace SolmeVo.ViewsModel
             }
             else
             {
-                // A null result from the service means the fetch failed; the user is alerted here
-                // and the caller falls through to the weather branch.
-                await Application.Current.MainPage.DisplayAlert("Atenção", "Erro! Entre em contato com o suporte.", "OK");
+                // A null result from the service means the fetch failed; the user is alerted on the
+                // main thread and the caller falls through to the weather branch.
+                await MainThread.InvokeOnMainThreadAsync(() => Application.Current.MainPage.DisplayAlert("Atenção", "Erro! Entre em contato com o suporte.", "OK"));
                 return null;
             }
         }
 
-        public void GetWebView()
+        public async void GetWebView()
         {
             try
             {
-                // The body runs on a thread-pool thread, so the surrounding catch never sees its
-                // exceptions; failures inside the lambda are lost with the discarded task.
-                Task.Run(async () =>
+                // The body runs on a thread-pool thread and is awaited, so the catch below sees its
+                // exceptions.
+                await Task.Run(async () =>
                 {
                     RefreshBtn = true;
                     List<BlogCategoria> retWebViewsList = await GetWebViewList();
@@ -214,7 +214,8 @@ namespace SolmeVo.ViewsModel
             }
             catch (Exception ex)
             {
-                Application.Current.MainPage.DisplayAlert("Atenção", "Erro:" + ex.Message, "OK");
+                RefreshBtn = false;
+                await Application.Current.MainPage.DisplayAlert("Atenção", "Erro:" + ex.Message, "OK");
             }
         }
 
@@ -243,8 +244,8 @@ namespace SolmeVo.ViewsModel
         #region GetTempo    
 
         /// <summary>
-        /// async void: callers cannot await it, and an exception thrown from the catch block below
-        /// is not caught anywhere in this method.
+        /// async void: callers cannot await it, so the catch block below catches its own
+        /// failures too.
         /// </summary>
         private async void GetTempo()
         {
@@ -305,28 +306,35 @@ namespace SolmeVo.ViewsModel
             }
             catch (Exception e)
             {
-                // Unable to get location
-                previsao = await SHome.GetPrevisao("-23.000000000000000", "-47.000000000000000");
+                try
+                {
+                    // Unable to get location
+                    previsao = await SHome.GetPrevisao("-23.000000000000000", "-47.000000000000000");
 
-                // The catch repeats the lookup for the default coordinates; if this call also
-                // fails, the exception escapes the async void method.
-                PrevisaoTempo cidade = await SHome.GetCidade("-23.000000000000000", "-47.000000000000000");
+                    // The catch repeats the lookup for the default coordinates.
+                    PrevisaoTempo cidade = await SHome.GetCidade("-23.000000000000000", "-47.000000000000000");
 
-                Cidade = "DADOS DE " + cidade.Address.Town + " \nPARA SABER DA CIDADE ATUAL, ATIVE SUA LOCALIZAÇÃO!";
-                Temp = previsao.results[0].temperature.value.ToString();
-                Umidade = previsao.results[0].relativeHumidity.ToString();
-                Tempo = previsao.results[0].phrase;
-                SensacaoTermica = previsao.results[0].apparentTemperature.value.ToString();
-                VentoFria = previsao.results[0].windChillTemperature.value.ToString();
-                PontoOrvalho = previsao.results[0].dewPoint.value.ToString();
-                Vento = previsao.results[0].wind.speed.value.ToString();
-                RajadaVento = previsao.results[0].windGust.speed.value.ToString();
-                IndiceUv = previsao.results[0].uvIndex.ToString();
-                DescricaoIndiceUv = previsao.results[0].uvIndexPhrase.ToString();
-                Visibilidade = previsao.results[0].visibility.value.ToString();
-                ObstrucaoVisibilidade = previsao.results[0].obstructionsToVisibility.ToString()==string.Empty ? "Sem obstrução" : previsao.results[0].obstructionsToVisibility.ToString();
-                Pressao = previsao.results[0].pressure.value.ToString();
-                TendenciaPressao = previsao.results[0].pressureTendency.localizedDescription.ToString();
+                    Cidade = "DADOS DE " + cidade.Address.Town + " \nPARA SABER DA CIDADE ATUAL, ATIVE SUA LOCALIZAÇÃO!";
+                    Temp = previsao.results[0].temperature.value.ToString();
+                    Umidade = previsao.results[0].relativeHumidity.ToString();
+                    Tempo = previsao.results[0].phrase;
+                    SensacaoTermica = previsao.results[0].apparentTemperature.value.ToString();
+                    VentoFria = previsao.results[0].windChillTemperature.value.ToString();
+                    PontoOrvalho = previsao.results[0].dewPoint.value.ToString();
+                    Vento = previsao.results[0].wind.speed.value.ToString();
+                    RajadaVento = previsao.results[0].windGust.speed.value.ToString();
+                    IndiceUv = previsao.results[0].uvIndex.ToString();
+                    DescricaoIndiceUv = previsao.results[0].uvIndexPhrase.ToString();
+                    Visibilidade = previsao.results[0].visibility.value.ToString();
+                    ObstrucaoVisibilidade = previsao.results[0].obstructionsToVisibility.ToString()==string.Empty ? "Sem obstrução" : previsao.results[0].obstructionsToVisibility.ToString();
+                    Pressao = previsao.results[0].pressure.value.ToString();
+                    TendenciaPressao = previsao.results[0].pressureTendency.localizedDescription.ToString();
+                }
+                catch (Exception)
+                {
+                    // When the default lookup fails too, the weather stays empty; the exception
+                    // does not escape this async void method.
+                }
             }
         }
         #endregion GetTempo

@@ -69,7 +69,7 @@ public partial class VMLogin : ObservableObject
                     MsgCadastro = false;
                     MsgSuporte = false;
                     MsgToken = false;
-                    MsgCadastro = false;
+                    MsgCriarToken = false;
                     Msg = true;
 
                     MsgErro = "Sem conexão de internet!";
@@ -377,9 +377,9 @@ public partial class VMLogin : ObservableObject
                         await Application.Current.MainPage.DisplayAlert("Atenção", "Digite apenas números!", "Ok");
                         return;
                     }
-                    // The length check counts the raw text, so spaces and hyphens count toward the
-                    // 10. Example: "11 9999-999" has 11 characters but only 9 digits.
-                    if (ret.Length < 10)
+                    // Spaces and hyphens are left out of the count, so "11 9999-999", with 11
+                    // characters but only 9 digits, is refused.
+                    if (ret.Replace(" ", "").Replace("-", "").Length < 10)
                     {
                         await Application.Current.MainPage.DisplayAlert("Atenção", "Seu número deve conter no mínimo 10 dígitos contando com o DDD!", "Ok");
                         return;
@@ -388,10 +388,10 @@ public partial class VMLogin : ObservableObject
 
                     var novocel = Convert.ToUInt64(ret.Replace(" ", "").Replace("(", "").Replace(")", "").Replace("-",""));
                     var nomemotoId = Preferences.Default.Get("Nome", "");
-                    // Convert.ToUInt64 throws on an empty string, so a missing Cpf or Celular
-                    // preference ends in the error alert.
+                    // Convert.ToUInt64 throws on an empty string, so a missing Cpf preference ends
+                    // in the error alert. A missing Celular gives 0, since the e-mail does not use it.
                     var cpfmoto = Convert.ToUInt64(Preferences.Default.Get("Cpf", "").Replace(" ","").Replace("-","").Replace(".",""));
-                    var celmoto = Convert.ToUInt64(Preferences.Default.Get("Celular", "").Replace(" ", "").Replace("(", "").Replace(")", "").Replace("-", ""));
+                    ulong.TryParse(Preferences.Default.Get("Celular", "").Replace(" ", "").Replace("(", "").Replace(")", "").Replace("-", ""), out var celmoto);
 
                     // The format pads to 11 digits. Example: 12345678901 becomes 123.456.789-01.
                     string cpf = cpfmoto.ToString(@"000\.000\.000\-00");

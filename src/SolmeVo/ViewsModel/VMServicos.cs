@@ -34,8 +34,8 @@ namespace SolmeVo.ViewsModel
         }
 
         /// <summary>
-        /// Returns the services for the saved PessoaId, or null after showing an alert. A PessoaId
-        /// of 0 is sent when none is saved.
+        /// Returns the services for the saved PessoaId, or null after showing an alert on the main
+        /// thread. A PessoaId of 0 is sent when none is saved.
         /// </summary>
         public async Task<List<Models.MenuApp>> GetServicosList()
         {
@@ -51,14 +51,14 @@ namespace SolmeVo.ViewsModel
                 }
                 else
                 {
-                    await Application.Current.MainPage.DisplayAlert("Atenção", "Erro! Entre em contato com o suporte.", "OK");
+                    await MainThread.InvokeOnMainThreadAsync(() => Application.Current.MainPage.DisplayAlert("Atenção", "Erro! Entre em contato com o suporte.", "OK"));
                     return null;
                 }
 
             }
             catch (Exception ex)
             {
-                await Application.Current.MainPage.DisplayAlert("Atenção", "Erro:" + ex.Message, "OK");
+                await MainThread.InvokeOnMainThreadAsync(() => Application.Current.MainPage.DisplayAlert("Atenção", "Erro:" + ex.Message, "OK"));
                 return null;
             }
         }

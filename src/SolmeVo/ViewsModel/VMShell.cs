@@ -22,13 +22,17 @@ namespace SolmeVo.ViewsModel
         {
         }
 
+        IDispatcherTimer timer;
+
         /// <summary>
-        /// Each call creates and starts a new timer that fires after 10 seconds. It repeats only
-        /// when Atualizacao is true, and every tick calls Timer again, so repeating timers pile up.
+        /// Each call stops the previous timer, then creates and starts a new one that fires after
+        /// 10 seconds. It repeats only when Atualizacao is true; every tick calls Timer again, so
+        /// one timer runs at a time.
         /// </summary>
         public void Timer()
         {
-            var timer = Application.Current.Dispatcher.CreateTimer();
+            timer?.Stop();
+            timer = Application.Current.Dispatcher.CreateTimer();
             timer.Interval = TimeSpan.FromSeconds(10);
             timer.Tick += (s, e) => DoSomething();
             timer.Start();
