@@ -113,6 +113,10 @@ public partial class VMAgendamentos : ObservableObject
                 }
 
 
+                // An embarque's loading weight is the type 1 transaction of its place and company.
+                CargaTransacao TransacaoEmbarque(CargaEmbarque embarque) =>
+                    retCarga.CargaTransacoes.FirstOrDefault(e => (e.TransacaoTipoId == 1 && e.LocalId == embarque.Local?.Id && e.EmpresaId == embarque.Empresa?.Id));
+
                 //INICIO ITEM
                 foreach (var item in retCarga.CargaItem)
                 {
@@ -146,7 +150,7 @@ public partial class VMAgendamentos : ObservableObject
                             embarque.EmbarqueNao = false;
                         }
                         //EMBARQUE
-                        CargaTransacao cargaTransacaoEmbarque = retCarga.CargaTransacoes.FirstOrDefault(e => (e.TransacaoTipoId == 1 && e.LocalId == embarque.Local?.Id && e.EmpresaId == embarque.Empresa?.Id));
+                        CargaTransacao cargaTransacaoEmbarque = TransacaoEmbarque(embarque);
                         if (cargaTransacaoEmbarque != null)
                         {
                             embarque.QtdCarga = (double)cargaTransacaoEmbarque.Quantidade;
@@ -162,7 +166,7 @@ public partial class VMAgendamentos : ObservableObject
                         // This counts the item's embarques with no type 1 transaction of their own,
                         // whether or not the loop has reached them. For example, three embarques
                         // with one weighed gives 2, which disables the date.
-                        PesoCarga = item.CargaEmbarque.Count(e => !retCarga.CargaTransacoes.Any(t => t.TransacaoTipoId == 1 && t.LocalId == e.Local?.Id && t.EmpresaId == e.Empresa?.Id));
+                        PesoCarga = item.CargaEmbarque.Count(e => TransacaoEmbarque(e) == null);
                         // The date can only be edited when at most one embarque of the item is
                         // still unweighed.
                         if (PesoCarga <= 1)
