@@ -20,7 +20,7 @@ public partial class VMAgendamentos : ObservableObject
     [ObservableProperty] string _msgErro;
     [ObservableProperty] bool _msg;
     [ObservableProperty] bool _refreshBtn;
-    [ObservableProperty] double _pesoCarga;
+    [ObservableProperty] double _embarquesSemPeso;
 
     public async Task<List<RetCarga>> GetAgendamentos()
     {
@@ -166,10 +166,10 @@ public partial class VMAgendamentos : ObservableObject
                         // This counts the item's embarques with no type 1 transaction of their own,
                         // whether or not the loop has reached them. For example, three embarques
                         // with one weighed gives 2, which disables the date.
-                        PesoCarga = item.CargaEmbarque.Count(e => TransacaoEmbarque(e) == null);
+                        EmbarquesSemPeso = item.CargaEmbarque.Count(e => TransacaoEmbarque(e) == null);
                         // The date can only be edited when at most one embarque of the item is
                         // still unweighed.
-                        if (PesoCarga <= 1)
+                        if (EmbarquesSemPeso <= 1)
                         {
                             embarque.EnableDt = true;
                             if (embarque.QtdCarga > 0)

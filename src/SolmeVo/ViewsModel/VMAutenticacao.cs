@@ -274,11 +274,11 @@ namespace SolmeVo.ViewsModel
                         // request runs.
                         Sms = false;
                         Actv = true;
-                        string? arquivo = await SAutenticacao.ReenviarSms(UsuarioInfo.CnpjCpf);
+                        string? resposta = await SAutenticacao.ReenviarSms(UsuarioInfo.CnpjCpf);
 
                         // Success is recognised only by this phrase appearing in the service
                         // response.
-                        if (arquivo.Contains("Token enviado com sucesso"))
+                        if (resposta.Contains("Token enviado com sucesso"))
                         {
                             var cancellationTokenSource = new CancellationTokenSource();
                             var toast = Toast.Make("Seus código foi reenviado!", CommunityToolkit.Maui.Core.ToastDuration.Long, 20);

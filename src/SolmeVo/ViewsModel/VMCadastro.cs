@@ -47,8 +47,8 @@ namespace SolmeVo.ViewsModel
         {
             // Area code and number are joined and spaces removed, e.g. "11" + "9 8765 4321" gives
             // "11987654321".
-            var ddd = (Ddd + Celular).Replace(" ", "");
-            var response = await SCadastro.Cadastrar(Nome, Cpf, ddd, 0);
+            var celular = (Ddd + Celular).Replace(" ", "");
+            var response = await SCadastro.Cadastrar(Nome, Cpf, celular, 0);
             // The checks match substrings of the raw response, so order matters: "Motorista já
             // cadastrado" is tested before the generic "Erro".
             if (response.Contains("Motorista já cadastrado"))

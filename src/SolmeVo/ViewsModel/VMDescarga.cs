@@ -108,10 +108,10 @@ namespace SolmeVo.ViewsModel
                 // is expected to have checked this already.
                 if (Quantidade > 0)
                 {
-                    var teste = await SDescarga.Descarga(descargaValidada);
+                    var resposta = await SDescarga.Descarga(descargaValidada);
 
                     // A null result from the service counts as a failed registration.
-                    if (teste != null)
+                    if (resposta != null)
                     {
                         // The modal is closed first, so the vibration and toast are shown over the
                         // page underneath.

@@ -416,9 +416,9 @@ public partial class VMLogin : ObservableObject
                         Destinatarios = new List<Destinatario>() { destemail1 }
                     };
 
-                    bool enveamil = await SArquivo.EnviarArquivo(email);
+                    bool emailEnviado = await SArquivo.EnviarArquivo(email);
 
-                    if (enveamil == true)
+                    if (emailEnviado == true)
                     {
                         await Application.Current.MainPage.DisplayAlert("Sucesso", $"Sua solicitação foi enviada com sucesso!\n" +
                             $"Em alguns minutos, alguem de nossa equipe entrará em contato!", "Ok");

@@ -34,7 +34,7 @@ namespace SolmeVo.ViewsModel
             timer?.Stop();
             timer = Application.Current.Dispatcher.CreateTimer();
             timer.Interval = TimeSpan.FromSeconds(10);
-            timer.Tick += (s, e) => DoSomething();
+            timer.Tick += (s, e) => OnTimerTick();
             timer.Start();
 
             if (Atualizacao)
@@ -46,7 +46,7 @@ namespace SolmeVo.ViewsModel
                 timer.IsRepeating = false;
             }
         }
-        void DoSomething()
+        void OnTimerTick()
         {
             MainThread.BeginInvokeOnMainThread(VerificarValidade);
         }

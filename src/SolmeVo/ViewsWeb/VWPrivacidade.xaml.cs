@@ -97,17 +97,17 @@ public partial class VWPrivacidade : ContentPage
                 ulong cel = Convert.ToUInt64(novocel);
 
                 // Stored CPF may carry mask characters; they are removed so it parses as a number.
-                ulong cpfinho = Convert.ToUInt64(Preferences.Default.Get("Cpf", "").Replace(" ", "").Replace("-", "").Replace(".", ""));
+                ulong cpfNumero = Convert.ToUInt64(Preferences.Default.Get("Cpf", "").Replace(" ", "").Replace("-", "").Replace(".", ""));
                 // Re-masks the CPF and restores leading zeros lost by parsing: "01234567890"
                 // becomes 1234567890, then "012.345.678-90".
-                string xcpfinho = cpfinho.ToString(@"000\.000\.000\-00");
+                string cpfFormatado = cpfNumero.ToString(@"000\.000\.000\-00");
 
                 EmailMesage email = new EmailMesage()
                 {
                     Remetente = "noreply@empresa.example",
                     Destinatarios = new() { new() { Nome = "Suporte App Motorista (Pessoa Token)", Email = await SArquivo.GetEmailSuporteByChave("email_suporte_solmevo") } },
                     Assunto = "Suporte App Motorista (Pessoa Token)",
-                    Mensagem = $"Motorista portador do CPF {xcpfinho}, não conseguiu gerar pessoa token em {DateTime.Now:dd MMMM yyyy 'às' HH:mm}, pois seu contato está incorreto!\n" +
+                    Mensagem = $"Motorista portador do CPF {cpfFormatado}, não conseguiu gerar pessoa token em {DateTime.Now:dd MMMM yyyy 'às' HH:mm}, pois seu contato está incorreto!\n" +
                     $"Entrar em contato através do número {cel}."
                 };
 
