@@ -15,8 +15,6 @@ namespace SolmeVo.Services
         {
             try
             {
-                List<RetCarga> retCheckList = new List<RetCarga>();
-
                 // A new client per call; every API request sends Basic auth with the fixed
                 // credential.
                 using var httpClient = new HttpClient
@@ -27,9 +25,7 @@ namespace SolmeVo.Services
         }
                 };
 
-                // The trailing empty interpolation adds nothing to the URL.
-                using var response = await httpClient.GetAsync(Constantes.endUrlSys + $"/Carga/GetByUser/{userInfo.Id}" +
-                    $"");
+                using var response = await httpClient.GetAsync(Constantes.endUrlSys + $"/Carga/GetByUser/{userInfo.Id}");
                 if (response.IsSuccessStatusCode)
                 {
                     return await response.Content.ReadFromJsonAsync<List<RetCarga>>();

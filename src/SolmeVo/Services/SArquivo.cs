@@ -16,8 +16,6 @@ namespace SolmeVo.Services
         {
             try
             {
-                List<Arquivos> retCheckList = new List<Arquivos>();
-
                 using var httpClient = new HttpClient
                 {
                     DefaultRequestHeaders =

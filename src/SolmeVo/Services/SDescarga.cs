@@ -19,7 +19,6 @@ namespace SolmeVo.Services
             try
             {
                 using var httpClient = new HttpClient();
-                // Uses the same endpoint as SCarga.Carga.
                 var postUri = new Uri(Constantes.endUrlSys + "/Arquivo/PostApp");
                 var json = new StringContent(JsonConvert.SerializeObject(transacoes), Encoding.UTF8, "application/json");
 

@@ -15,8 +15,6 @@ namespace SolmeVo.Services
         {
             try
             {
-                var getBlogList = new List<BlogCategoria?>();
-
                 using var httpClient = new HttpClient
                 {
                     DefaultRequestHeaders =

@@ -69,7 +69,6 @@ public class SLogin
             using var response = await httpClient.SendAsync(request);
             if (response.IsSuccessStatusCode)
             {
-                var content = await response.Content.ReadAsStringAsync();
                 return await response.Content.ReadFromJsonAsync<PessoaSessao?>();
             }
             return null;

@@ -26,7 +26,6 @@ public partial class VMAgendamentos : ObservableObject
     {
         try
         {
-            List<RetCarga> retCargaList = new List<RetCarga>();
             UsuarioInfo Usuario = new UsuarioInfo
             {
                 Token = Preferences.Default.Get("Codigo", ""),
@@ -38,7 +37,7 @@ public partial class VMAgendamentos : ObservableObject
                 Celular = Preferences.Default.Get("Celular", ""),
                 Device = Preferences.Default.Get("Device", "")
             };
-            retCargaList = await SAgendamento.GetCargaList(Usuario);
+            List<RetCarga> retCargaList = await SAgendamento.GetCargaList(Usuario);
             foreach (var retCarga in retCargaList)
             {
                 // A positive quantity on a type 2 transaction decides the green and red flags

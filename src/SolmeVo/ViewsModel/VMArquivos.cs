@@ -35,8 +35,7 @@ public partial class VMArquivos : ObservableObject
             MsgErro = "Carregando arquivos, aguarde...";
             EnviarDoc = true;
 
-            List<Arquivos> retSArquivos = new List<Arquivos>();
-            retSArquivos = await SArquivo.GetArquivosList(CargaDetail.Id);
+            List<Arquivos> retSArquivos = await SArquivo.GetArquivosList(CargaDetail.Id);
             if (retSArquivos != null)
             {
                 EnviarDoc = false;
@@ -90,8 +89,6 @@ public partial class VMArquivos : ObservableObject
         {
             return new Command<Arquivos>(async arquivo =>
             {
-                var vMArquivo = new VMArquivo(arquivo);
-
                 var popoverTitle = "Abrir arquivo";
                 // The file is written to the app cache under its own name, so a file with the same
                 // name is overwritten.
@@ -166,7 +163,7 @@ public partial class VMArquivos : ObservableObject
                                                 // as the sender.
                                                 var emailMesage = new EmailMesage()
                                                 {
-                                                    Remetente = $"{nome.Split(" ")[0].ToString().ToLower()}.motorista@transportadora.example",
+                                                    Remetente = $"{nome.Split(" ")[0].ToLower()}.motorista@transportadora.example",
                                                     Assunto = $"{arquivo.Id}",
                                                     Mensagem = $"O arquivo: {arquivo.NomeArquivo}, foi enviado pelo motorista { nome } via app!",
                                                     Destinatarios = new List<Destinatario>() { destinatario }

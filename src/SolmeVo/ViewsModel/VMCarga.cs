@@ -112,7 +112,6 @@ namespace SolmeVo.ViewsModel
         {
             try
             {
-                HttpClient _httpClient = new();
                 PostApp postTransacao = new()
                 {
                     Id = Embarque.IdAgendamento,
@@ -386,14 +385,13 @@ namespace SolmeVo.ViewsModel
         /// </summary>
         private byte[] CompressImage(Microsoft.Maui.Graphics.IImage image)
         {
-            Microsoft.Maui.Graphics.IImage img = image;
             float quality = 0.7f;
 
             // Drops JPEG quality by 0.1 from 0.7 until the encoding fits in 600000 bytes or
             // quality goes below 0.2, so at most seven encodings are tried.
             while (true)
             {
-                var b = img.AsBytes(Microsoft.Maui.Graphics.ImageFormat.Jpeg, quality);
+                var b = image.AsBytes(Microsoft.Maui.Graphics.ImageFormat.Jpeg, quality);
 
                 if (b.Length <= (600000))
                 {
@@ -411,7 +409,7 @@ namespace SolmeVo.ViewsModel
 
             // Encodes once more at the final quality, so the returned bytes match the last size
             // checked, but the limit is not guaranteed if the lowest quality is still too large.
-            return img.AsBytes(Microsoft.Maui.Graphics.ImageFormat.Jpeg, quality);
+            return image.AsBytes(Microsoft.Maui.Graphics.ImageFormat.Jpeg, quality);
         }
 
     }

@@ -103,9 +103,7 @@ namespace SolmeVo.ViewsModel
 
         private async Task<List<BlogCategoria>> GetWebViewList()
         {
-            List<BlogCategoria> retWebView = new List<BlogCategoria>();
-
-            retWebView = await SHome.GetWebView();
+            List<BlogCategoria> retWebView = await SHome.GetWebView();
             if (retWebView != null)
             {
                 // Category with Id 1 is always excluded from the home list.

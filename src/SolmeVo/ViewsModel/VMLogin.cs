@@ -120,9 +120,8 @@ public partial class VMLogin : ObservableObject
                                 Preferences.Default.Set("Cpf", retornologin.username == null ? "00000000000" : retornologin.username);
                                 Preferences.Default.Set("Celular", retornologin.phone == null ? "00000000000" : retornologin.phone);
                                 // The person id comes from the tax-ID lookup (retJson), not from
-                                // the password login reply. The cast throws if Id is null, and the
-                                // catch block then shows the support panel.
-                                Preferences.Default.Set("PessoaId", (int)retJson[0].Id);
+                                // the password login reply.
+                                Preferences.Default.Set("PessoaId", retJson[0].Id);
                                 Preferences.Default.Set("TipoUser", "COLABORADOR");
                                 RefreshBtn = false;
                                 Application.Current.MainPage = new VShell();
@@ -186,12 +185,12 @@ public partial class VMLogin : ObservableObject
                                     Preferences.Default.Set("Nome", retJson[0].Nome);
                                     Preferences.Default.Set("Cpf", retJson[0].CnpjCpf);
                                     Preferences.Default.Set("Celular", retJson[0].Celular);
-                                    Preferences.Default.Set("PessoaId", (int)retJson[0].Id);
+                                    Preferences.Default.Set("PessoaId", retJson[0].Id);
                                     Preferences.Default.Set("TipoUser", "MOTORISTA");
-                                    // The (bool) casts throw on a null Validado or Cadastrado. The
-                                    // catch block then shows the support panel.
+                                    // The (bool) cast throws on a null Validado. The catch block
+                                    // then shows the support panel.
                                     Preferences.Default.Set("Validado", (bool)retJson[0].Validado);
-                                    Preferences.Default.Set("Cadastrado", (bool)retJson[0].Cadastrado);
+                                    Preferences.Default.Set("Cadastrado", retJson[0].Cadastrado);
                                     // The code stored here is sent as the device code on the next
                                     // Enviar.
                                     Preferences.Default.Set("Codigo", retJson[0].Token);
@@ -203,16 +202,16 @@ public partial class VMLogin : ObservableObject
                                 else
                                 {
                                     // Validado.Value throws if Validado is null. That case is
-                                    // caught the same way as the casts above.
+                                    // caught the same way as the cast above.
                                     if (retJson[0].Cadastrado == true && retJson[0].Validado.Value == false && retJson[0].Assinado == true)
                                     {
                                         Preferences.Default.Set("Nome", retJson[0].Nome);
                                         Preferences.Default.Set("Cpf", retJson[0].CnpjCpf);
                                         Preferences.Default.Set("Celular", retJson[0].Celular);
-                                        Preferences.Default.Set("PessoaId", (int)retJson[0].Id);
+                                        Preferences.Default.Set("PessoaId", retJson[0].Id);
                                         Preferences.Default.Set("TipoUser", "MOTORISTA");
                                         Preferences.Default.Set("Validado", (bool)retJson[0].Validado);
-                                        Preferences.Default.Set("Cadastrado", (bool)retJson[0].Cadastrado);
+                                        Preferences.Default.Set("Cadastrado", retJson[0].Cadastrado);
                                         Preferences.Default.Set("Codigo", retJson[0].Token);
                                         Preferences.Default.Set("DeviceId", 0);
                                         Application.Current.MainPage = new VAutenticacao(retJson[0]);
@@ -322,9 +321,6 @@ public partial class VMLogin : ObservableObject
                 {
                     try
                     {
-                        // pessoaId is read but not passed on. Resetar receives only the stored tax
-                        // ID.
-                        var pessoaId = Preferences.Default.Get("PessoaId", 0);
                         var pessoaCpf = Preferences.Default.Get("Cpf", "");
                         var ret = await SLogin.Resetar(pessoaCpf);
                         if(ret != null)
@@ -333,7 +329,7 @@ public partial class VMLogin : ObservableObject
                             Preferences.Default.Set("Cpf", ret.CnpjCpf);
                             Preferences.Default.Set("Celular", ret.Celular);
                             Preferences.Default.Set("TipoUser", "MOTORISTA");
-                            Preferences.Default.Set("PessoaId", (int)ret.Id);
+                            Preferences.Default.Set("PessoaId", ret.Id);
                             // Validado.Value throws if the reply has no value. The catch block
                             // then shows the support panel.
                             Preferences.Default.Set("Validado", ret.Validado.Value);
@@ -387,7 +383,6 @@ public partial class VMLogin : ObservableObject
 
 
                     var novocel = Convert.ToUInt64(ret.Replace(" ", "").Replace("(", "").Replace(")", "").Replace("-",""));
-                    var nomemotoId = Preferences.Default.Get("Nome", "");
                     // Convert.ToUInt64 throws on an empty string, so a missing Cpf preference ends
                     // in the error alert. A missing Celular gives 0, since the e-mail does not use it.
                     var cpfmoto = Convert.ToUInt64(Preferences.Default.Get("Cpf", "").Replace(" ","").Replace("-","").Replace(".",""));

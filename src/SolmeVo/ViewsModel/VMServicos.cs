@@ -41,7 +41,6 @@ namespace SolmeVo.ViewsModel
         {
             try
             {
-                List<Models.MenuApp> retmenuList = new List<Models.MenuApp>();
                 var PessoaId = Preferences.Default.Get("PessoaId", 0).ToString();
                 var HttpResult = await SServico.GetServicos(PessoaId);
 
@@ -74,9 +73,7 @@ namespace SolmeVo.ViewsModel
 
                 Task.Run(async () =>
                 {
-                    var getpedidoList = await GetServicosList();
-
-                    var retmenuList = getpedidoList;
+                    var retmenuList = await GetServicosList();
                     if (retmenuList != null)
                     {
                         // The collection is bound to the view, so it is cleared and refilled on

@@ -14,7 +14,7 @@ public partial class VWApp : ContentPage
 		{
 			if (blog.Url.StartsWith("https://") || blog.Url.StartsWith("http://"))
 			{
-                webview.Source = blog.Url ?? "";
+                webview.Source = blog.Url;
             }
 			else
 			{
