@@ -119,6 +119,10 @@ public partial class VMAgendamentos : ObservableObject
                 //INICIO ITEM
                 foreach (var item in retCarga.CargaItem)
                 {
+                    // The item's embarques with no type 1 transaction of their own, counted once
+                    // for the item. For example, three embarques with one weighed gives 2, which
+                    // disables the date.
+                    EmbarquesSemPeso = item.CargaEmbarque.Count(e => TransacaoEmbarque(e) == null);
                     // Each embarque gets the load id and product text so its own screen can work
                     // without the parent load.
                     foreach (var embarque in item.CargaEmbarque)
@@ -162,10 +166,6 @@ public partial class VMAgendamentos : ObservableObject
                             embarque.QtdCarga = 0;
                         }
 
-                        // This counts the item's embarques with no type 1 transaction of their own,
-                        // whether or not the loop has reached them. For example, three embarques
-                        // with one weighed gives 2, which disables the date.
-                        EmbarquesSemPeso = item.CargaEmbarque.Count(e => TransacaoEmbarque(e) == null);
                         // The date can only be edited when at most one embarque of the item is
                         // still unweighed.
                         if (EmbarquesSemPeso <= 1)
